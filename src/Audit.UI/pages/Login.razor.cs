@@ -1,0 +1,40 @@
+using Audit.Model.DTOs;
+using Audit.UI.Dialogs;
+using Audit.UI.Shared.Components.Forms.Login;
+using Cloudcrate.AspNetCore.Blazor.Browser.Storage;
+using DevExpress.Blazor.Navigation;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Routing;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components.Web.Virtualization;
+using Microsoft.AspNetCore.Components.WebAssembly.Http;
+using Microsoft.Extensions.Localization;
+using Microsoft.IdentityModel.Tokens;
+using Microsoft.JSInterop;
+using Radzen;
+using Radzen.Blazor;
+using System.Net.Http;
+using System.Net.Http.Json;
+
+namespace Audit.UI.Pages
+{
+    public class LinksLogin : ComponentBase
+    {
+        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        {
+            __builder.AddMarkupContent(0, "<style>\n    .test {\r\n        width: 2rem;\r\n        font-size: 1.1rem;\r\n        vertical-align: text-top;\r\n        text-align: left;\r\n    }\r\n\r\n    .boton-logout {\r\n        padding: 1rem;\r\n    }\r\n\r\n    .boton-logout:hover {\r\n        background-color: rgba(255,255,255,0.1);\r\n        color: white;\r\n        text-decoration: none;\r\n    }\r\n</style>\n\n");
+            __builder.OpenComponent<Microsoft.AspNetCore.Components.Authorization.AuthorizeView>(1);
+            __builder.AddAttribute(2, "Authorized", (RenderFragment<Microsoft.AspNetCore.Components.Authorization.AuthenticationState>)((context) => (__builder2) => {
+                __builder2.AddMarkupContent(3, "<a href=\"Logout\" class=\"nav-link btn btn-link boton-logout\"><span class=\"oi oi-account-logout test\" aria-hidden=\"true\"></span>\r\n            <span class=\"text-link-login\">Logout</span></a>");
+            }
+            ));
+            __builder.AddAttribute(4, "NotAuthorized", (RenderFragment<Microsoft.AspNetCore.Components.Authorization.AuthenticationState>)((context) => (__builder2) => {
+                __builder2.AddMarkupContent(5, "<a href=\"Login\" class=\"nav-link btn btn-link\">\n            Login\n        </a>");
+            }
+            ));
+            __builder.CloseComponent();
+        }
+    }
+}
