@@ -1,5 +1,4 @@
 using Audit.Model.DTOs;
-using Audit.UI.Components.MenuComponents;
 using Audit.UI.Shared.Utilities;
 using Newtonsoft.Json;
 using System.IO.Compression;

@@ -105,7 +105,7 @@ namespace Audit.UI.Pages
                     new ItemSection { Url = "/recuperacion-iva", ImageSrc = "images/tickets-mano.webp", OverlayText = global::LanguageService.RECUPERACION_IVA_OVERLAY, Title = global::LanguageService.RECUPERACION_IVA },
                     new ItemSection { Url = "/audit", ImageSrc = "images/Auditoria.webp", OverlayText = global::LanguageService.AUDIT_OVERLAY, Title = global::LanguageService.AUDIT_ANALYTICS },
                     new ItemSection { Url = "/tributos", ImageSrc = "images/tax-coin.webp", OverlayText = global::LanguageService.TRIBUTOS_LOCALES_OVERLAY, Title = global::LanguageService.TRIBUTOS_LOCALES },
-                    new ItemSection { Url = "/app-misatra", ImageSrc = "images/Plataforma-Web-App.webp", OverlayText = global::LanguageService.APP_MISATRA_OVERLAY, Title = global::LanguageService.APP_MISATRA },
+                    new ItemSection { Url = "/app-60dias", ImageSrc = "images/Plataforma-Web-App.webp", OverlayText = global::LanguageService.APP_60DIAS_OVERLAY, Title = global::LanguageService.APP_60DIAS },
                     new ItemSection { Url = "/communication-sii", ImageSrc = "images/SII-plataforma.webp", OverlayText = global::LanguageService.COMUNICACION_SII_OVERLAY, Title = global::LanguageService.COMUNICACION_SII },
                     new ItemSection { Url = "/digital-archive", ImageSrc = "images/archivo-digital.webp", OverlayText = global::LanguageService.ARCHIVO_DIGITAL_OVERLAY, Title = global::LanguageService.ARCHIVO_DIGITAL }
                 };

@@ -1,8 +1,5 @@
 using Audit.Model.DTOs;
-using Audit.UI.Dialogs;
-using Audit.UI.Shared.Components.Forms.Login;
 using Cloudcrate.AspNetCore.Blazor.Browser.Storage;
-using DevExpress.Blazor.Navigation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -11,7 +8,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Microsoft.AspNetCore.Components.WebAssembly.Http;
 using Microsoft.Extensions.Localization;
-using Microsoft.IdentityModel.Tokens;
 using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;

@@ -1,6 +1,7 @@
 using System.Net.Http;
 using System.Threading.Tasks;
 using Audit.UI.Services;
+using Audit.UI.Shared.Utilities;
 using Audit.UI.Shared.Components.NoContratado;
 using Audit.Model;
 using Microsoft.AspNetCore.Components;
@@ -8,7 +9,6 @@ using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using Audit.Model.Report.Shared;
 
 namespace Audit.UI.Pages.RecuperacionIVA;
 

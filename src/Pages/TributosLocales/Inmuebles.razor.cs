@@ -13,8 +13,6 @@ using Audit.UI.Shared.Components.NoContratado;
 using Audit.UI.Shared.Utilities;
 using Cloudcrate.AspNetCore.Blazor.Browser.Storage;
 using global::Audit.Model.DTOs;
-using global::Audit.Model.Report;
-using global::Audit.Model.Report.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -4,7 +4,7 @@ using Audit.UI.Resources;
 using Microsoft.Extensions.Localization;
 using System.Runtime.CompilerServices;
 
-namespace Audit.UI.Services;
+using Audit.UI.Services;
 
 public class LanguageService
 {

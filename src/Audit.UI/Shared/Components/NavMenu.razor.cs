@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DevExpress.Blazor.Internal;
-using Audit.Model.Model;
 using Microsoft.AspNetCore.Components;
 using Audit.UI.Resources;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Localization;
-using Syncfusion.Blazor.Navigations;
 using Audit.UI.Services;
 using System.Net.Http.Json;
 
@@ -121,7 +118,7 @@ namespace Audit.UI.Shared.Components
                 },
                 new MenuItem("comunicacionSII", "/communication-sii", "icon-sii icon-class", LanguageService.COMUNICACION_SII),
                 new MenuItem("archivoDigital", "/digital-archive", "carpeta-global icon-class", LanguageService.ARCHIVO_DIGITAL),
-                new MenuItem("app60dias", "/app-misatra", "mobile-icon icon-class", LanguageService.APP_MISATRA),
+                new MenuItem("app60dias", "/app-60dias", "mobile-icon icon-class", LanguageService.APP_60DIAS),
                 new MenuItem("admin", "/admin", "icon-class admin-icon", LanguageService.ADMINISTRACION, () => esAdmin),
                 new MenuItem("account", "/account", "oi-person", LanguageService.CUENTA)
             };

@@ -1,5 +1,6 @@
 using Audit.Model.DTOs;
 using Audit.UI.Services;
+using Audit.UI.Shared.Utilities;
 using Audit.UI.Shared.Components.NoContratado;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -1,6 +1,5 @@
 using Audit.Model;
 using Audit.Model.DTOs;
-using Audit.UI.Pages.Facturas;
 using Audit.UI.Services;
 using Audit.UI.Shared.Components;
 using Audit.UI.Shared.Components.DxCustom;

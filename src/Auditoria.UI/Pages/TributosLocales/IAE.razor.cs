@@ -1,8 +1,6 @@
 using Audit.Model.DTOs;
-using Audit.UI.Pages.Agua;
 using Audit.UI.Services;
 using Audit.UI.Shared.Components.NoContratado;
-using Audit.UI.Shared.DTOs;
 using Audit.UI.Shared.Utilities;
 using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;

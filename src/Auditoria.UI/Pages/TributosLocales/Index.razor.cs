@@ -1,5 +1,4 @@
 using Audit.Model.DTOs;
-using Audit.UI.Pages.Agua;
 using Audit.UI.Services;
 using Audit.UI.Shared.Components.NoContratado;
 using Audit.UI.Shared.Utilities;

@@ -2,11 +2,9 @@ using Audit.Model.DTOs;
 using Audit.Model.DTOs.Dashboards;
 using Audit.UI.Services;
 using Audit.UI.Shared.Utilities;
-using Audit.UI.Utils;
 using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
-using Microsoft.AspNetCore.Localization;
 using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using Radzen;
@@ -88,8 +86,8 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         private async Task LoadEvolucion()
         {
             isLoading = true;
-	        DataTableEvolucion = await DashboardService.GetTableEvolucionDTO(filter);
-	        DataTableRemesa = await DashboardService.GetDataRemesaDTO(filter);
+	        DataTableEvolucion = await DashboardService.GetTableEvolucionDTO(filter, false);
+	        DataTableRemesa = await DashboardService.GetDataRemesaDTO(filter, false);
             decimal totalColumn = (decimal)DataTableEvolucion.Sum(x => x.IvaRecuperado);
             decimal secondColumn = (decimal)DataTableEvolucion.Sum(x => x.IvaRecuperable);
             PorcentajeRecuperadoEvolucion = secondColumn != 0 ? (totalColumn * 100) / secondColumn : 0;
@@ -104,10 +102,10 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         private async Task LoadSociedades()
         {
             isLoading = true;
-            var dataTableSociedades = await DashboardService.GetTableIvaSociedadesDTO(filter);
+            var dataTableSociedades = await DashboardService.GetTableIvaSociedadesDTO(filter, false);
             DataTableSociedades = dataTableSociedades.OrderByDescending(x => x.IvaRecuperado);
             DataTableSociedadesOrderIvaRecup = dataTableSociedades.OrderByDescending(x => x.IvaRecuperable);
-            DataTableSociedadesDetail = await DashboardService.GetTableIvaSociedadesDetailDTO(filter);
+            DataTableSociedadesDetail = await DashboardService.GetTableIvaSociedadesDetailDTO(filter, false);
             decimal totalColumn = (decimal)DataTableSociedadesOrderIvaRecup.Sum(x => x.IvaRecuperado);
             decimal secondColumn = (decimal)DataTableSociedadesOrderIvaRecup.Sum(x => x.IvaRecuperable);
             PorcentajeRecuperadoSociedades = secondColumn != 0 ? (totalColumn * 100) / secondColumn : 0;
@@ -121,10 +119,10 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         private async Task LoadGeografico()
         {
             isLoading = true;
-            var geograficoPais = await DashboardService.GetTableIvaPaisDTO(filter);
+            var geograficoPais = await DashboardService.GetTableIvaPaisDTO(filter, false);
             geograficoDataPais = geograficoPais.OrderByDescending(x => x.IvaRecuperable);
 
-            geograficoDataRegion = await DashboardService.GetTableIvaRegionDTO(filter);
+            geograficoDataRegion = await DashboardService.GetTableIvaRegionDTO(filter, false);
             DataSourceMap = new List<BubbleDataSource>();
             foreach (var item in geograficoDataPais)
             {
@@ -147,7 +145,7 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         private async Task LoadSector()
         {
             isLoading = true;
-            var datatableSector = await DashboardService.GetDataSectorDTO(filter);
+            var datatableSector = await DashboardService.GetDataSectorDTO(filter, false);
             DataTableSectorChart = datatableSector.Select(x => HelperService.ConvertTo<TableSectorDTO>(x)).OrderBy(x => x.Value)
                 .ToList();
             DataTableSector = DataTableSectorChart.OrderByDescending(x => x.Amount);
@@ -156,15 +154,15 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         private async Task LoadOpcionMejora()
         {
             isLoading = true;
-            DataTableOpcionMejora = await DashboardService.GetTableOpcionesMejoraDTO(filter);
+            DataTableOpcionMejora = await DashboardService.GetTableOpcionesMejoraDTO(filter, false);
             isLoading = false;
         }
         private async Task LoadDocumentacion()
         {
             isLoading = true;
-            var DataTable = await DashboardService.GetTableIvaSociedadesDTO(filter);
+            var DataTable = await DashboardService.GetTableIvaSociedadesDTO(filter, false);
             DataTableDocumentacion = DataTable.OrderByDescending(x => x.IvaRecuperableDocumentacion);
-            DataTableDocumentacionAño = await DashboardService.GetTableEvolucionDTO(filter);
+            DataTableDocumentacionAño = await DashboardService.GetTableEvolucionDTO(filter, false);
             isLoading = false;
         }
         private async Task OnDownloadClick<T>(IEnumerable<T> rows)

@@ -83,7 +83,7 @@ public static class PivotHelper
                 sheetData.AppendChild(rowData);
             }
             // Ajustar el ancho de las columnas del Excel
-            ExcelHelper.ApplyWidth(sheetData, worksheetPart, extraWidth: 1.1);
+            ExcelHelper.ApplyWidth(sheetData, worksheetPart, wXtra: 1.1);
 
             // Aplicar autofiltro en Excel gegérico
             ApplyGenericFormat(sheetData, worksheetPart, document);
@@ -194,7 +194,7 @@ public static class PivotHelper
             }
 
             // Ajustar el ancho de las columnas del Excel
-            ExcelHelper.ApplyWidth(sheetData, worksheetPart, extraWidth: 1.1);
+            ExcelHelper.ApplyWidth(sheetData, worksheetPart, wXtra: 1.1);
 
             // Aplicar autofiltro en Excel gegérico
             ApplyGenericFormat(sheetData, worksheetPart, document);
@@ -254,7 +254,7 @@ public static class PivotHelper
                 sheetData.AppendChild(rowData);
             }
             // Ajustar el ancho de las columnas del Excel
-            ExcelHelper.ApplyWidth(sheetData, worksheetPart, extraWidth: 1.3);
+            ExcelHelper.ApplyWidth(sheetData, worksheetPart, wXtra: 1.3);
 
             // Aplicar autofiltro en Excel gegérico
             ApplyGenericFormat(sheetData, worksheetPart, document);
@@ -308,7 +308,7 @@ public static class PivotHelper
                 sheetData.AppendChild(rowData);
             }
             // Ajustar el ancho de las columnas del Excel
-            ExcelHelper.ApplyWidth(sheetData, worksheetPart, extraWidth: 1.3);
+            ExcelHelper.ApplyWidth(sheetData, worksheetPart, wXtra: 1.3);
 
             // Aplicar autofiltro en Excel gegérico
             ApplyGenericFormat(sheetData, worksheetPart, document);
@@ -359,7 +359,7 @@ public static class PivotHelper
                 sheetData.AppendChild(rowData);
             }
             // Ajustar el ancho de las columnas del Excel
-            ExcelHelper.ApplyWidth(sheetData, worksheetPart, extraWidth: 1.5);
+            ExcelHelper.ApplyWidth(sheetData, worksheetPart, wXtra: 1.5);
 
             // Aplicar autofiltro en Excel gegérico
             ApplyGenericFormat(sheetData, worksheetPart, document);
@@ -412,7 +412,7 @@ public static class PivotHelper
                 sheetData.AppendChild(rowData);
             }
             // Ajustar el ancho de las columnas del Excel
-            ExcelHelper.ApplyWidth(sheetData, worksheetPart, extraWidth: 1.5);
+            ExcelHelper.ApplyWidth(sheetData, worksheetPart, wXtra: 1.5);
 
             // Aplicar autofiltro en Excel gegérico
             ApplyGenericFormat(sheetData, worksheetPart, document);

@@ -1,11 +1,8 @@
 using Microsoft.AspNetCore.Components;
-using Audit.Utilidades.Interfaces;
 using Audit.Model.DTOs;
 using System.Security.Claims;
-using Audit.Client.Utils.Dashboards;
 using DevExpress.Blazor;
 using Audit.Model.DTOs.Dashboards;
-using Audit.Client.Helpers;
 using DevExpress.Data.Filtering;
 
 namespace Audit.UI.Pages.Audit_Analytics
@@ -71,7 +68,7 @@ namespace Audit.UI.Pages.Audit_Analytics
         private DashboardGeograficoDTO ProvinciaMayorGasto { get; set; }
         private int totalGastosGeografico { get; set; }
 
-        private bool esItxInter { get; set; }
+        private bool esDaldanexInter { get; set; }
 
     }
 

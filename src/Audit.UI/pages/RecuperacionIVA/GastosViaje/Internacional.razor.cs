@@ -1,15 +1,11 @@
 using Audit.Model;
 using Audit.Model.DTOs;
-using Audit.UI.Pages.Core;
-using Audit.UI.Pages.Documents;
 using Audit.UI.Services;
 using Audit.UI.Shared.Components;
 using Audit.UI.Shared.Components.DxCustom;
 using Audit.UI.Shared.Utilities;
 using DevExpress.Blazor;
-using DevExpress.Data;
 using DevExpress.Data.Filtering;
-using DevExpress.DocumentServices.ServiceModel;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;

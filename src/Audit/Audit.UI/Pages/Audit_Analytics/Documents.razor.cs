@@ -502,7 +502,7 @@ namespace Audit.UI.Pages.Audit_Analytics
             groupsExpanded = false;
 
             //Si devuelve True, sigo con el proceso normal, si devuelve falso es que se ha restingido el ranog de fechas.
-            if (await DocumentService.FetchCountData(DialogService, 250000, 2000, 0.002, filter, showOnlyIssues, false, detect: true) is false)
+            if (await DocumentService.FetchCountData(DialogService, 250000, 2000, 0.002, filter, showOnlyIssues, false, nacional: true) is false)
             {
                 isLoading = false;
                 groupsExpanded = null;
@@ -568,7 +568,7 @@ namespace Audit.UI.Pages.Audit_Analytics
         private async Task OnDownloadClick()
         {
             isDownloading = true;
-            var esFenleVan = await UserInfoService.esFenleVan();
+            var esFenleVan = await UserInfoService.esDaldanexInter();
             var fileName = $"Tickets_{DateTime.Now:ddMMyyyyhhmmss}.xlsx";
             var bytes = ExcelHelper.CreateGeneric<DocumentDTO>.Create(await GetDocumentsToDownload(), esFenleVan);
             await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(bytes));

@@ -1,6 +1,5 @@
 using Audit.Model;
 using Audit.Model.DTOs;
-using Audit.Model.Metadata;
 using Audit.UI.Services;
 using Audit.UI.Shared.Components;
 using Audit.UI.Shared.Utilities;
@@ -11,7 +10,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Radzen;
 using System.Linq;
-using System.Reflection.Metadata.Ecma335;
 using System.Security.Cryptography;
 using static Audit.Model.DTOs.UserDTO;
 
@@ -82,7 +80,7 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
             isLoading = true;
             groupsExpanded = false;
 
-            if (await DocumentService.FetchCountData(DialogService, 500_000, 10_000, 0.00078, filter, showOnlyIssues, isRecupIVA: true)) {
+            if (await DocumentService.FetchCountData(DialogService, 500_000, 10_000, 0.00078, filter, showOnlyIssues, ivaService: true, nacional: true)) {
                 Items = await RecuperacionIVAService.GetDocumentsAsync(filter, showOnlyIssues, true);
                 GridPageSize = Items.Count();
             };
@@ -121,11 +119,11 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         }
 
         private async Task OpenDocument(int idTicket) {
-            await DialogService.OpenAsync<Pdf>($"{global::LanguageService.DOCUMENTO} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket } }
+            await DialogService.OpenAsync<Pdf>($"{(global::LanguageService.DOCUMENTO)} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket } }
                 , new DialogOptions() { Width = "1024px", Height = "768px", Resizable = true, Draggable = true });
         }
         private async Task OpenDocumentFactura(int idTicket) {
-            await DialogService.OpenAsync<Pdf>($"{global::LanguageService.DOCUMENTO} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket }, { "esFactura", true } }
+            await DialogService.OpenAsync<Pdf>($"{(global::LanguageService.DOCUMENTO)} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket }, { "esFactura", true } }
                 , new DialogOptions() { Width = "1024px", Height = "768px", Resizable = true, Draggable = true });
         }
 

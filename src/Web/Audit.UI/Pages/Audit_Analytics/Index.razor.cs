@@ -1,11 +1,8 @@
 using Audit.Model.DTOs;
 using Audit.Model.DTOs.Dashboards;
-using Audit.Model.DTOs.Documents;
-using Audit.UI.Pages.Documents;
 using Audit.UI.Services;
 using Audit.UI.Shared.Utilities;
 using DevExpress.Blazor;
-using DevExpress.Data.Extensions;
 using DevExpress.Data.Filtering;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Audit.Model.DTOs;
-using Audit.Model.DTOs.Archivos;
 using Audit.Model.DTOs.Dashboards;
-using Audit.Model.DTOs.RecuperacionIVA;
-using Audit.Model.DTOs.RecuperacionIVA.ApoyoAntiguo;
-using Audit.Typed;
-using Audit.UI.Types.Enums;
-using Audit.UI.Utils;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
@@ -17,7 +11,6 @@ using Object = System.Object;
 
 namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje;
 
-[Route("/recuperacion-iva/gastos-viaje")]
 public partial class GastosViaje : ComponentBase
 {
     bool Access = false;

@@ -1,9 +1,7 @@
 using System.Net.Http;
 using Audit.UI.Shared.Components.NoContratado;
 using Audit.UI.Shared.Utilities;
-using Audit.UI.Shared.Utilities.OnFilter.Constant;
 using Audit.Model.DTOs;
-using Audit.UI.Components.Filters;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -18,7 +16,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Audit.UI.Services;
 using Microsoft.AspNetCore.Components;
-using Audit.UI.Shared.Data.Interface;
 
 namespace Audit.UI.Pages.TributosLocales
 {

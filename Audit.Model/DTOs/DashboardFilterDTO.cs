@@ -1,0 +1,5 @@
+namespace Audit.Model.DTOs;
+
+public class DashboardFilterDTO
+{
+}

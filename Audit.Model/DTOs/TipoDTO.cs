@@ -1,0 +1,7 @@
+namespace Audit.Model.DTOs;
+
+public class TipoDTO
+{
+    public int id { get; set; }
+    public string tipo { get; set; }
+}

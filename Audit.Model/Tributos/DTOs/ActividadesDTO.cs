@@ -1,0 +1,5 @@
+namespace Tributos.Model.DTOs;
+
+public class ActividadesDTO
+{
+}
