@@ -1,0 +1,54 @@
+using System.Globalization;
+using System.Net;
+using Audit.UI.Resources;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using Microsoft.Extensions.Localization;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using Xunit;
+
+// The services keep their HttpClient and the localizer in static fields: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Audit.UI.Tests;
+
+public static class TestSupport
+{
+    /// <summary>Gives LanguageService the real localizer over the embedded texts, in the culture asked for.</summary>
+    public static void UseLanguage(string culture)
+    {
+        CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(culture);
+        var factory = new ResourceManagerStringLocalizerFactory(Options.Create(new LocalizationOptions()), NullLoggerFactory.Instance);
+        _ = new LanguageService(null, null, new StringLocalizer<Resource>(factory));
+    }
+
+    /// <summary>The text of every cell of the first sheet, row by row.</summary>
+    public static List<List<string>> ReadSheet(byte[] bytes)
+    {
+        using var document = SpreadsheetDocument.Open(new MemoryStream(bytes), false);
+        var sheet = document.WorkbookPart.WorksheetParts.First().Worksheet.GetFirstChild<SheetData>();
+        return sheet.Elements<Row>().Select(r => r.Elements<Cell>().Select(c => c.CellValue?.Text ?? "").ToList()).ToList();
+    }
+}
+
+/// <summary>Answers every request with the handler's function and keeps the requests it saw.</summary>
+public class FakeHandler : HttpMessageHandler
+{
+    private readonly Func<HttpRequestMessage, string, HttpResponseMessage> answer;
+    public List<(HttpRequestMessage Request, string Body)> Requests { get; } = new();
+
+    public FakeHandler(Func<HttpRequestMessage, string, HttpResponseMessage> answer) => this.answer = answer;
+
+    protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+    {
+        var body = request.Content == null ? null : await request.Content.ReadAsStringAsync(cancellationToken);
+        Requests.Add((request, body));
+        return answer(request, body);
+    }
+
+    public HttpClient Client() => new(this) { BaseAddress = new Uri("http://api.test/") };
+
+    public static HttpResponseMessage Json(string json, HttpStatusCode status = HttpStatusCode.OK) =>
+        new(status) { Content = new StringContent(json) };
+}
