@@ -34,20 +34,6 @@ public class StartTests
         Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("user")).StatusCode);
     }
 
-    private static BunitContext Context(HttpClient client)
-    {
-        var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.AddAuthorization().SetAuthorized("user");
-        TestSupport.UseLanguage("es-ES");
-        ctx.Services.AddLocalization();
-        ctx.Services.AddSingleton(client);
-        ctx.Services.AddSingleton<UserInfoService>();
-        ctx.Services.AddSingleton<LocalStorageService>();
-        ctx.Services.AddSingleton(sp => new LanguageService(client, null, sp.GetRequiredService<IStringLocalizer<Resource>>()));
-        return ctx;
-    }
-
     [Fact]
     public async Task NavMenu_shows_Administration_only_to_an_administrator()
     {
@@ -55,7 +41,7 @@ public class StartTests
         foreach (var (user, password, expected) in new[] { ("empleado", "Empleado123!", false), ("admin", "Admin123!", true) })
         {
             var (client, _) = await backend.SignIn(user, password);
-            using var ctx = Context(client);
+            using var ctx = TestSupport.Blazor(client);
             var menu = ctx.Render<NavMenu>();
             menu.WaitForState(() => UserInfoService.UserInfo?.usuario == user);
             menu.Render();
@@ -73,7 +59,7 @@ public class StartTests
         var token = backend.LastResetLink().Split('/').Last();
 
         var (client, tokens) = await backend.SignIn("nobody", "none");
-        using var ctx = Context(client);
+        using var ctx = TestSupport.Blazor(client);
         ctx.Services.AddSingleton<ILoginService>(tokens);
         var page = ctx.Render<RestorePassword>(p => p.Add(x => x.Token, token));
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("input[type=password]").Count));

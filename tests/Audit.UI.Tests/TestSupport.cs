@@ -1,6 +1,9 @@
 using System.Globalization;
 using System.Net;
 using Audit.UI.Resources;
+using Audit.UI.Services;
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Microsoft.Extensions.Localization;
@@ -21,6 +24,21 @@ public static class TestSupport
         CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(culture);
         var factory = new ResourceManagerStringLocalizerFactory(Options.Create(new LocalizationOptions()), NullLoggerFactory.Instance);
         _ = new LanguageService(null, null, new StringLocalizer<Resource>(factory));
+    }
+
+    /// <summary>A bUnit context with the services the app registers for its pages, over the given client.</summary>
+    public static BunitContext Blazor(HttpClient client)
+    {
+        var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.AddAuthorization().SetAuthorized("user");
+        UseLanguage("es-ES");
+        ctx.Services.AddLocalization();
+        ctx.Services.AddSingleton(client);
+        ctx.Services.AddSingleton<UserInfoService>();
+        ctx.Services.AddSingleton<LocalStorageService>();
+        ctx.Services.AddSingleton(sp => new LanguageService(client, null, sp.GetRequiredService<IStringLocalizer<Resource>>()));
+        return ctx;
     }
 
     /// <summary>The text of every cell of the first sheet, row by row.</summary>
