@@ -8,6 +8,7 @@ public class UserDTO
     public string email { get; set; }
     public string password { get; set; }
     public string rol { get; set; }
+    public string grupo { get; set; }
     public int? idGrupo { get; set; }
     public DateTime fechaRegistro { get; set; }
     public string companiesAdmited { get; set; }

@@ -13,6 +13,7 @@ public static class Mapping
         return new UserDTO
         {
             id = u.Id, nombre = u.Nombre, usuario = u.Usuario, email = u.Email, rol = u.Rol, idGrupo = u.IdGrupo,
+            grupo = store.Groups.FirstOrDefault(g => g.Id == u.IdGrupo)?.Nombre,
             fechaRegistro = u.FechaRegistro, divisa = u.Divisa, Permisos = permisos,
             companiesAdmited = string.Join(",", store.Companies.Where(c => c.IdGrupo == u.IdGrupo).Select(c => c.Id))
         };

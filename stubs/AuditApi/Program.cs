@@ -98,7 +98,7 @@ app.MapPut("/user/UpdatePermisos", (HttpContext c, UserDTO body) =>
     return Results.Ok();
 });
 
-string[] roles = { "ADMINISTRADOR", "EMPLEADO" };
+string[] roles = { "ADMINISTRADOR", "EMPLEADO", "GROUPMANAGER" };
 
 string ValidateUser(UserDTO body) =>
     new[] { body.nombre, body.usuario, body.email, body.rol }.Any(string.IsNullOrWhiteSpace) ? "Faltan campos obligatorios"

@@ -35,7 +35,6 @@ public class AccountTests
         ctx.Services.AddSingleton(storage);
         ctx.Services.AddSingleton(sp => new LanguageService(client, storage, sp.GetRequiredService<Microsoft.Extensions.Localization.IStringLocalizer<Audit.UI.Resources.Resource>>()));
         ctx.Services.AddSingleton<ILoginService>(tokens);
-        ctx.Services.AddRadzenComponents();
 
         var page = ctx.Render<Account>();
         page.WaitForAssertion(() => Assert.Contains("Incidencias de hoteles", page.Markup));

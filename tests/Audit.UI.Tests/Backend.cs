@@ -12,13 +12,16 @@ public class Backend : WebApplicationFactory<Program>
 {
     public List<string> Log { get; } = new();
 
+    /// <summary>Every request that the clients made by SignIn sent, as "METHOD path".</summary>
+    public List<string> Requests { get; } = new();
+
     protected override void ConfigureWebHost(IWebHostBuilder builder) =>
         builder.ConfigureLogging(l => l.AddProvider(new CaptureProvider(Log)));
 
     /// <summary>A client as the app makes it: one HttpClient, signed in through TokenProvider.</summary>
     public async Task<(HttpClient Client, TokenProvider Tokens)> SignIn(string user, string password)
     {
-        var client = CreateClient();
+        var client = new HttpClient(new Recorder(Requests) { InnerHandler = Server.CreateHandler() }) { BaseAddress = new Uri("http://localhost/") };
         var tokens = new TokenProvider(client, new LocalStorage(new BrowserStorage()));
         var result = await tokens.GetNewToken(user, password);
         if (result != null) await tokens.Login(result.Token);
@@ -27,6 +30,15 @@ public class Backend : WebApplicationFactory<Program>
     }
 
     public string LastResetLink() => Log.Last(l => l.Contains("/resetpassword/")).Split(' ').Last();
+
+    private class Recorder(List<string> requests) : DelegatingHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            lock (requests) requests.Add($"{request.Method} {request.RequestUri.PathAndQuery}");
+            return base.SendAsync(request, cancellationToken);
+        }
+    }
 
     private class CaptureProvider(List<string> log) : ILoggerProvider, ILogger
     {

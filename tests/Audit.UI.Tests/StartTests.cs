@@ -62,18 +62,18 @@ public class StartTests
         using var ctx = TestSupport.Blazor(client);
         ctx.Services.AddSingleton<ILoginService>(tokens);
         var page = ctx.Render<RestorePassword>(p => p.Add(x => x.Token, token));
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("input[type=password]").Count));
+        await TestSupport.Until(() => page.FindAll("input[type=password]").Count == 2);
 
         page.FindAll("input[type=password]")[0].Change("Nueva123");
         page.FindAll("input[type=password]")[1].Change("Otra1234");
         Assert.True(page.Find("button[type=submit]").HasAttribute("disabled"));
         page.Find("form").Submit();
-        Assert.Contains("Las contraseñas no coinciden.", page.Markup);
+        page.WaitForAssertion(() => Assert.Contains("Las contraseñas no coinciden.", page.Markup));
         Assert.Null(await tokens.GetNewToken("empleado", "Nueva123"));
 
         page.FindAll("input[type=password]")[1].Change("Nueva123");
         page.Find("form").Submit();
-        page.WaitForAssertion(() => Assert.EndsWith("/Login", ctx.Services.GetRequiredService<NavigationManager>().Uri));
+        await TestSupport.Until(() => ctx.Services.GetRequiredService<NavigationManager>().Uri.EndsWith("/Login"));
         Assert.NotNull(await tokens.GetNewToken("empleado", "Nueva123"));
     }
 }

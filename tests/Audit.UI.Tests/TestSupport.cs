@@ -3,6 +3,7 @@ using System.Net;
 using Audit.UI.Resources;
 using Audit.UI.Services;
 using Bunit;
+using Radzen;
 using Microsoft.Extensions.DependencyInjection;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -29,6 +30,7 @@ public static class TestSupport
     /// <summary>A bUnit context with the services the app registers for its pages, over the given client.</summary>
     public static BunitContext Blazor(HttpClient client)
     {
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
         ctx.AddAuthorization().SetAuthorized("user");
@@ -37,8 +39,26 @@ public static class TestSupport
         ctx.Services.AddSingleton(client);
         ctx.Services.AddSingleton<UserInfoService>();
         ctx.Services.AddSingleton<LocalStorageService>();
+        ctx.Services.AddSingleton<ClientService>();
+        ctx.Services.AddSingleton<DocumentService>();
+        ctx.Services.AddSingleton<DashboardService>();
+        ctx.Services.AddSingleton<ReportingService>();
+        ctx.Services.AddSingleton<LiquidacionesService>();
+        ctx.Services.AddSingleton<RecuperacionIVAService>();
+        ctx.Services.AddSingleton<AguaService>();
+        ctx.Services.AddScoped<LayoutService>();
+        ctx.Services.AddSingleton<Audit.UI.Shared.Utilities.Filter>();
+        ctx.Services.AddSingleton<Cloudcrate.AspNetCore.Blazor.Browser.Storage.LocalStorage>();
+        ctx.Services.AddRadzenComponents();
         ctx.Services.AddSingleton(sp => new LanguageService(client, null, sp.GetRequiredService<IStringLocalizer<Resource>>()));
         return ctx;
+    }
+
+    /// <summary>Waits (up to ten seconds) for what the back end does outside any render.</summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(100);
+        Assert.True(condition());
     }
 
     /// <summary>The text of every cell of the first sheet, row by row.</summary>
