@@ -50,7 +50,7 @@ public static class TestSupport
         ctx.Services.AddSingleton<Audit.UI.Shared.Utilities.Filter>();
         ctx.Services.AddSingleton<Cloudcrate.AspNetCore.Blazor.Browser.Storage.LocalStorage>();
         ctx.Services.AddRadzenComponents();
-        ctx.Services.AddSingleton(sp => new LanguageService(client, null, sp.GetRequiredService<IStringLocalizer<Resource>>()));
+        ctx.Services.AddSingleton(sp => new LanguageService(client, sp.GetRequiredService<LocalStorageService>(), sp.GetRequiredService<IStringLocalizer<Resource>>()));
         return ctx;
     }
 

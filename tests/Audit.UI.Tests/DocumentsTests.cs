@@ -1,0 +1,107 @@
+using System.Net;
+using Audit.Model.DTOs;
+using Audit.UI.Pages.Audit_Analytics;
+using Audit.UI.Services;
+using Audit.UI.Shared.Utilities;
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using Radzen;
+using Xunit;
+
+namespace Audit.UI.Tests;
+
+public class DocumentsTests
+{
+    private static Filter Both2025And2026(BunitContext ctx)
+    {
+        var filter = ctx.Services.GetRequiredService<Filter>();
+        filter.InitializeAsync();
+        filter.customers = new List<int> { 1, 2 };
+        filter.Desde = new DateTime(2025, 1, 1);
+        filter.Hasta = new DateTime(2026, 12, 31);
+        return filter;
+    }
+
+    private static async Task<(Backend, BunitContext, IRenderedComponent<Documents>)> Query(bool onlyIssues)
+    {
+        var backend = new Backend();
+        var (client, tokens) = await backend.SignIn("admin", "Admin123!");
+        var ctx = TestSupport.Blazor(client);
+        ctx.Services.AddSingleton<ILoginService>(tokens);
+        ctx.Services.AddSingleton(tokens);
+        Both2025And2026(ctx);
+        var page = ctx.Render<Documents>();
+        page.WaitForAssertion(() => page.Find("button[type=submit]"));
+        if (!onlyIssues) page.FindAll(".filters-container .rz-chkbox").Last().Click();
+        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.DoesNotContain("Total: 0", page.Find("tfoot").TextContent));
+        return (backend, ctx, page);
+    }
+
+    [Fact]
+    public async Task A_query_lists_the_tickets_with_incidences_of_the_chosen_companies_with_their_count()
+    {
+        var (backend, ctx, page) = await Query(onlyIssues: true);
+        using var _b = backend;
+        using var _c = ctx;
+
+        var expected = (await DocumentService.GetDocumentsAsync(Both2025And2026(ctx), true)).ToList();
+        Assert.NotEmpty(expected);
+        Assert.All(expected, d => Assert.NotNull(d.idIncidencias));
+        Assert.Contains($"Total: {expected.Count}", page.Find("tfoot").TextContent);
+        Assert.Contains(expected[0].Liquidacion, page.Find(".dxbl-grid-table tbody").TextContent);
+    }
+
+    [Fact]
+    public async Task The_download_marks_each_duplicate_and_its_original()
+    {
+        var (backend, ctx, page) = await Query(onlyIssues: false);
+        using var _b = backend;
+        using var _c = ctx;
+
+        var rows = (await page.Instance.GetDocumentsToDownload()).ToList();
+
+        var duplicates = rows.Where(r => r.Flag == "Duplicado").ToList();
+        Assert.NotEmpty(duplicates);
+        foreach (var duplicate in duplicates)
+        {
+            var original = rows.Single(r => r.id == duplicate.idMatch);
+            Assert.Equal("Original", original.Flag);
+            Assert.Equal(original.id, duplicate.MatchIdTicketOriginal);
+            Assert.Equal(duplicate.idIncidencias.Contains(21) ? "Duplicado mismo usuario" : "Duplicado otro usuario", duplicate.Origen);
+        }
+        Assert.All(rows, r => Assert.StartsWith("http://localhost:5080/pdf/file/ticket/" + r.id + "?sig=", r.URL));
+    }
+
+    [Fact]
+    public async Task FetchCountData_refuses_above_the_maximum_and_warns_above_the_warning_count()
+    {
+        var count = 0;
+        var handler = new FakeHandler((_, _) => FakeHandler.Json($"[{count}]"));
+        _ = new DocumentService(handler.Client());
+        TestSupport.UseLanguage("es-ES");
+        using var ctx = new BunitContext();
+        ctx.Services.AddRadzenComponents();
+        var dialogs = ctx.Services.GetRequiredService<DialogService>();
+        var opened = new List<string>();
+        dialogs.OnOpen += (title, _, _, _) => opened.Add(title);
+        var filter = new Filter { customers = new List<int> { 1 } };
+
+        async Task<bool> Fetch(int documents)
+        {
+            count = documents;
+            opened.Clear();
+            var fetch = DocumentService.FetchCountData(dialogs, 250000, 2000, 0.002, filter, true, false, true);
+            await TestSupport.Until(() => fetch.IsCompleted || opened.Count > 0);
+            if (!fetch.IsCompleted) dialogs.Close();
+            return await fetch;
+        }
+
+        Assert.True(await Fetch(100));
+        Assert.Empty(opened);
+        Assert.True(await Fetch(3000));
+        Assert.Equal(new[] { "Advertencia" }, opened);
+        Assert.False(await Fetch(250001));
+        Assert.Equal(new[] { "Error" }, opened);
+    }
+}
