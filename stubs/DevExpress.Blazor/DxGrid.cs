@@ -259,13 +259,14 @@ public class DxGrid : ComponentBase, IGrid
                 value = custom.TotalValue;
                 break;
             default:
-                var numbers = rows.Select(column.GetValue).Where(v => v != null).Select(Convert.ToDecimal).ToList();
+                var values = rows.Select(column.GetValue).Where(v => v != null).ToList();
+                var numbers = values.Select(Convert.ToDecimal).ToList();
                 value = item.SummaryType switch
                 {
                     GridSummaryItemType.Min => numbers.Count > 0 ? numbers.Min() : null,
                     GridSummaryItemType.Max => numbers.Count > 0 ? numbers.Max() : null,
                     GridSummaryItemType.Avg => numbers.Count > 0 ? numbers.Average() : null,
-                    _ => numbers.Sum()
+                    _ => values.FirstOrDefault() is int or long ? (object)(long)numbers.Sum() : numbers.Sum()
                 };
                 break;
         }

@@ -85,8 +85,8 @@ public static class HelperService
     public static void OnSummaryDisplayText(GridCustomizeSummaryDisplayTextEventArgs e)
     {
         if (e.Value == null) return;
-        e.DisplayText = e.Item.SummaryType == GridSummaryItemType.Count
-            ? $"{LanguageService.TOTAL}: {e.Value}"
-            : ApplyNumberFormat(Convert.ToDecimal(e.Value));
+        e.DisplayText = e.Item.SummaryType == GridSummaryItemType.Count ? $"{LanguageService.TOTAL}: {e.Value}"
+            : e.Value is decimal or double ? ApplyNumberFormat(Convert.ToDecimal(e.Value))
+            : e.Value.ToString();
     }
 }

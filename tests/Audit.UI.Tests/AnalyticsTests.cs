@@ -1,0 +1,44 @@
+using Audit.UI.Services;
+using Audit.UI.Shared.Utilities;
+using Xunit;
+
+namespace Audit.UI.Tests;
+
+public class AnalyticsTests
+{
+    private static Filter Group1 => new() { customers = new List<int> { 1, 2 }, Desde = new DateTime(2025, 1, 1), Hasta = new DateTime(2026, 12, 31) };
+
+    [Fact]
+    public async Task Settlements_of_the_chosen_companies_and_only_those_with_incidences_when_asked()
+    {
+        using var backend = new Backend();
+        var (client, _) = await backend.SignIn("admin", "Admin123!");
+        _ = new LiquidacionesService(client);
+
+        var all = (await LiquidacionesService.GetLiquidacionesAsync(Group1, false)).ToList();
+        var withIssues = (await LiquidacionesService.GetLiquidacionesAsync(Group1, true)).ToList();
+
+        Assert.All(all, l => Assert.Contains(l.idCliente, new[] { 1, 2 }));
+        Assert.Contains(all, l => l.tieneIncidencias == false);
+        Assert.Equal(all.Where(l => l.tieneIncidencias == true).Select(l => l.codigo), withIssues.Select(l => l.codigo));
+        Assert.All(all, l => Assert.Equal(l.i_liquidado - (l.i_tickets + l.i_dietas), l.diferencia));
+        Assert.Empty(await LiquidacionesService.GetLiquidacionesAsync(new Filter { customers = new List<int> { 3 }, Desde = Group1.Desde, Hasta = Group1.Hasta }, false));
+    }
+
+    [Fact]
+    public async Task The_lines_of_a_settlement_add_up_to_its_tickets_and_narrow_to_incidences()
+    {
+        using var backend = new Backend();
+        var (client, _) = await backend.SignIn("admin", "Admin123!");
+        _ = new LiquidacionesService(client);
+        var settlement = (await LiquidacionesService.GetLiquidacionesAsync(Group1, true)).First(l => l.docs > 1);
+
+        var lines = (await LiquidacionesService.GetDetalle(settlement.idCliente, settlement.codigo, false)).ToList();
+        var issueLines = (await LiquidacionesService.GetDetalle(settlement.idCliente, settlement.codigo, true)).ToList();
+
+        Assert.Equal(settlement.i_tickets, lines.Sum(l => l.importe));
+        Assert.Equal(settlement.i_impacto, lines.Sum(l => l.impacto));
+        Assert.Equal(lines.Where(l => l.tieneIncidencias).Select(l => l.idDetalle), issueLines.Select(l => l.idDetalle));
+        Assert.NotEmpty(issueLines);
+    }
+}
