@@ -1,0 +1,52 @@
+using Audit.UI.Services;
+using Audit.UI.Shared.Utilities;
+using Xunit;
+
+namespace Audit.UI.Tests;
+
+public class VatTests
+{
+    private static Filter Group1 => new() { customers = new List<int> { 1, 2 }, Desde = new DateTime(2025, 1, 1), Hasta = new DateTime(2026, 12, 31) };
+
+    [Fact]
+    public async Task Domestic_and_international_invoices_are_told_apart_by_the_supplier_country_and_each_lists_its_tickets()
+    {
+        using var backend = new Backend();
+        var (client, _) = await backend.SignIn("admin", "Admin123!");
+        TestSupport.UseLanguage("es-ES");
+        _ = new RecuperacionIVAService(client);
+
+        var domestic = (await RecuperacionIVAService.GetDocumentsAsync(Group1, false, true)).ToList();
+        var international = (await RecuperacionIVAService.GetDocumentsAsync(Group1, false, false)).ToList();
+
+        Assert.NotEmpty(domestic);
+        Assert.NotEmpty(international);
+        Assert.All(domestic, i => Assert.Equal("España", i.PaisProveedor));
+        Assert.All(international, i => Assert.NotEqual("España", i.PaisProveedor));
+        Assert.Empty(domestic.Select(i => i.IdFactura).Intersect(international.Select(i => i.IdFactura)));
+
+        var invoice = domestic.First();
+        var tickets = (await RecuperacionIVAService.GetDocumentsByFactura(invoice.IdFactura)).ToList();
+        Assert.NotEmpty(tickets);
+        Assert.Equal(invoice.Importe, tickets.Sum(t => t.Importe));
+        Assert.Equal(invoice.CuotaIVA, tickets.Sum(t => t.CuotaIVA));
+        Assert.All(tickets, t => Assert.Equal(t.IdTicket, t.IdFactura));
+    }
+
+    [Fact]
+    public async Task Water_bills_come_for_the_chosen_companies_and_dates()
+    {
+        using var backend = new Backend();
+        var (client, _) = await backend.SignIn("admin", "Admin123!");
+        _ = new AguaService(client);
+
+        var bills = (await AguaService.GetFacturas(Group1, false)).ToList();
+        var one = (await AguaService.GetFacturas(new Filter { customers = new List<int> { 2 }, Desde = new DateTime(2026, 1, 1), Hasta = new DateTime(2026, 12, 31) }, false)).ToList();
+
+        Assert.Equal(new[] { "Daldanex Logística SL", "Daldanex Servicios SA" }, bills.Select(b => b.Sociedad).Distinct().Order());
+        Assert.NotEmpty(one);
+        Assert.All(one, b => Assert.Equal("Daldanex Logística SL", b.Sociedad));
+        Assert.All(one, b => Assert.InRange(b.Fecha.Value, new DateTime(2026, 1, 1), new DateTime(2026, 12, 31)));
+        Assert.All(bills, b => Assert.Equal(b.Base + b.IVA, b.Total));
+    }
+}
