@@ -70,7 +70,7 @@ public abstract class DxChartSeriesBase<T, TArgument, TValue> : ComponentBase
         foreach (var group in Data.GroupBy(argument))
         {
             builder.OpenElement(5, "li");
-            builder.AddContent(6, $"{group.Key}: {string.Format(CultureInfo.CurrentCulture, "{0:N2}", summary(group.Select(value)))}");
+            builder.AddContent(6, $"{group.Key}: {string.Format(CultureInfo.CurrentCulture, "{0:#,0.##}", summary(group.Select(value)))}");
             builder.CloseElement();
         }
         builder.CloseElement();

@@ -1,8 +1,10 @@
+using static Audit.Model.ExcelExportHelper;
+
 namespace Audit.Model.DTOs.Dashboards;
 
 public class TableSectorDTO
 {
-    public string Argument { get; set; }
-    public int? Value { get; set; }
-    public decimal? Amount { get; set; }
+    [ExcelColumnName("SECTOR")] public string Argument { get; set; }
+    [ExcelColumnName("NUM_GASTOS")] public int? Value { get; set; }
+    [ExcelColumnName("IMPORTE")] public decimal? Amount { get; set; }
 }
