@@ -41,7 +41,7 @@ public class AccountTests
         page.WaitForAssertion(() => Assert.Contains("Grupo Daldanex", page.Markup));
         Assert.Equal("es-ES", (await LanguageService.GetcultureInfo()).Name);
 
-        page.Find("select").Change("en-US");
+        await page.InvokeAsync(() => page.Find("select").Change("en-US"));
 
         Assert.Equal("en-US", (await LanguageService.GetcultureInfo()).Name);
         ctx.JSInterop.VerifyInvoke("reloadPage");

@@ -31,9 +31,9 @@ public class AdministrationTests
         using var _backend = backend;
         using var _ctx = ctx;
 
-        page.FindAll("tr").First(r => r.TextContent.Contains("empleado@")).QuerySelector(".dxbl-grid-expand-btn").Click();
-        page.Find(".dxbl-grid-detail-row .permiso-container:nth-of-type(2) input").Change(true);
-        page.FindAll("button").First(b => b.TextContent == "GUARDAR CAMBIOS").Click();
+        await page.InvokeAsync(() => page.FindAll("tr").First(r => r.TextContent.Contains("empleado@")).QuerySelector(".dxbl-grid-expand-btn").Click());
+        await page.InvokeAsync(() => page.Find(".dxbl-grid-detail-row .permiso-container:nth-of-type(2) input").Change(true));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent == "GUARDAR CAMBIOS").Click());
 
         await TestSupport.Until(() => backend.Requests.Contains("PUT /user/UpdatePermisos") && backend.Requests.Count(r => r == "GET /user/GetAllUsers") == 2);
         Assert.Single(backend.Requests, r => r == "PUT /user/UpdatePermisos");
@@ -50,7 +50,7 @@ public class AdministrationTests
         using var _backend = backend;
         using var _ctx = ctx;
 
-        page.FindAll("button").First(b => b.TextContent == "CREAR USUARIO").Click();
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent == "CREAR USUARIO").Click());
         dialogs.WaitForAssertion(() => dialogs.Find("#nombre"));
         dialogs.Find("#nombre").Change("Nora Nueva");
         dialogs.Find("#email").Change("nora@daldanex.example");

@@ -32,8 +32,8 @@ public class DocumentsTests
         Both2025And2026(ctx);
         var page = ctx.Render<Documents>();
         page.WaitForAssertion(() => page.Find("button[type=submit]"));
-        if (!onlyIssues) page.FindAll(".filters-container .rz-chkbox").Last().Click();
-        page.Find("form").Submit();
+        if (!onlyIssues) await page.InvokeAsync(() => page.FindAll(".filters-container .rz-chkbox").Last().Click());
+        await page.InvokeAsync(() => page.Find("form").Submit());
         page.WaitForAssertion(() => Assert.DoesNotContain("Total: 0", page.Find("tfoot").TextContent));
         return (backend, ctx, page);
     }

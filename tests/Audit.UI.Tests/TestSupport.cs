@@ -22,6 +22,7 @@ public static class TestSupport
     /// <summary>Gives LanguageService the real localizer over the embedded texts, in the culture asked for.</summary>
     public static void UseLanguage(string culture)
     {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(culture);
         CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(culture);
         var factory = new ResourceManagerStringLocalizerFactory(Options.Create(new LocalizationOptions()), NullLoggerFactory.Instance);
         _ = new LanguageService(null, null, new StringLocalizer<Resource>(factory));

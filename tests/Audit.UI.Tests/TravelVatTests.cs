@@ -29,7 +29,7 @@ public class TravelVatTests
 
         var page = ctx.Render<GastosViaje>();
         page.WaitForAssertion(() => page.Find(".dxbl-tabs-content form"));
-        page.Find(".dxbl-tabs-content form").Submit();
+        await page.InvokeAsync(() => page.Find(".dxbl-tabs-content form").Submit());
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".dxbl-tabs-content .dxbl-grid-table")[0].QuerySelectorAll("tbody tr").Length));
 
         var rows = (await DashboardService.GetTableEvolucionDTO(filter, false)).ToList();
