@@ -1,7 +1,6 @@
 namespace Audit.Model;
 
+/// <summary>The answer of GET Pdf?id= as DocumentService.GetDocumentoAsync reads it; no caller reads its members.</summary>
 public class PDF
 {
-    public int id { get; set; }
-    public string base64 { get; set; }
 }

@@ -86,7 +86,7 @@ namespace Audit.UI.Pages.Audit_Analytics
                 builder.AddContent(5, label);
                 builder.CloseElement();
                 builder.OpenElement(6, "b");
-                builder.AddContent(7, value is decimal amount ? HelperService.ApplyNumberFormat(amount) + " €" : value);
+                builder.AddContent(7, value is decimal amount ? Money(amount) : value);
                 builder.CloseElement();
                 builder.CloseElement();
             }
