@@ -74,6 +74,27 @@ public class DocumentsTests
     }
 
     [Fact]
+    public async Task The_ticket_date_filter_keeps_the_dates_entered_and_leaves_the_rows_between_them()
+    {
+        var (backend, ctx, page) = await Query(onlyIssues: false);
+        using var _b = backend;
+        using var _c = ctx;
+        var all = await DocumentService.GetDocumentsAsync(Both2025And2026(ctx), false);
+        var november = all.Count(d => d.FechaTicket >= new DateTime(2026, 11, 1) && d.FechaTicket <= new DateTime(2026, 11, 30));
+        Assert.InRange(november, 1, all.Count() - 1);
+
+        await page.InvokeAsync(() => page.FindAll(".dxbl-grid-table th")
+            .Single(th => th.TextContent.Contains(LanguageService.FECHA_TICKET)).QuerySelector("button")!.Click());
+        await page.InvokeAsync(() => page.FindAll(".dxbl-grid-filter-menu input[type=date]")[0].Change("2026-11-01"));
+        await page.InvokeAsync(() => page.FindAll(".dxbl-grid-filter-menu input[type=date]")[1].Change("2026-11-30"));
+
+        var bounds = page.FindAll(".dxbl-grid-filter-menu input[type=date]").Select(input => input.GetAttribute("value"));
+        Assert.Equal(new[] { "2026-11-01", "2026-11-30" }, bounds);
+        await page.InvokeAsync(() => page.Find(".dxbl-grid-filter-menu .btn-azul").Click());
+        Assert.Contains($"Total: {november}", page.Find("tfoot").TextContent);
+    }
+
+    [Fact]
     public async Task FetchCountData_refuses_above_the_maximum_and_warns_above_the_warning_count()
     {
         var count = 0;

@@ -16,6 +16,10 @@ namespace Audit.UI.Shared.Components.DxCustom
 
         protected abstract string InputType { get; }
 
+        protected virtual string FormatValue(T? value) => BindConverter.FormatValue(value)?.ToString();
+
+        protected virtual EventCallback<ChangeEventArgs> Binder(Action<T?> set, T? value) => EventCallback.Factory.CreateBinder(this, set, value);
+
         protected override void OnInitialized()
         {
             if (FilterContext?.FilterCriteria is BetweenOperator between)
@@ -61,8 +65,8 @@ namespace Audit.UI.Shared.Components.DxCustom
             builder.OpenRegion(sequence);
             builder.OpenElement(0, "input");
             builder.AddAttribute(1, "type", InputType);
-            builder.AddAttribute(2, "value", BindConverter.FormatValue(value));
-            builder.AddAttribute(3, "onchange", EventCallback.Factory.CreateBinder<T?>(this, set, value));
+            builder.AddAttribute(2, "value", FormatValue(value));
+            builder.AddAttribute(3, "onchange", Binder(set, value));
             builder.CloseElement();
             builder.CloseRegion();
         }
