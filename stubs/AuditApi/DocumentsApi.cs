@@ -194,13 +194,13 @@ public static class DocumentsApi
         });
 
         app.MapPost("/RecuperacionIva/GetDocumentsByFactura", (HttpContext c, [Microsoft.AspNetCore.Mvc.FromBody] int id) =>
-            // Each ticket row carries its own document id in IdFactura, which the pages open.
+            // Each ticket row carries its own document id in IdTicket and leaves IdFactura 0; the pages open IdTicket.
             store.Tickets.Where(t => t.IdFactura == id && Visible(Me(c), t.IdCliente)).Select(t =>
             {
                 var supplier = store.Supplier(t.IdProveedor);
                 return new RecupIvaDTO
                 {
-                    IdTicket = t.Id, IdFactura = t.Id, id = t.Id, idProveedor = t.IdProveedor, idTipo = t.IdTipo, idGrupo = store.Company(t.IdCliente).IdGrupo,
+                    IdTicket = t.Id, id = t.Id, idProveedor = t.IdProveedor, idTipo = t.IdTipo, idGrupo = store.Company(t.IdCliente).IdGrupo,
                     Proveedor = supplier.Nombre, TipoProveedor = supplier.Tipo, PaisProveedor = supplier.Pais, Referencia = t.Referencia,
                     FacturaFecha = t.Fecha, Liquidacion = store.SettlementOf(t).Codigo, Empleado = t.Empleado, CuotaIVA = t.Iva, Importe = t.Importe, Divisa = t.Divisa
                 };

@@ -10,7 +10,7 @@ public class DxButton : ComponentBase
     [Parameter] public string CssClass { get; set; }
     [Parameter] public string Text { get; set; }
     [Parameter] public EventCallback<MouseEventArgs> Click { get; set; }
-    [Parameter] public RenderFragment<RenderFragment> ChildContent { get; set; }
+    [Parameter] public RenderFragment ChildContent { get; set; }
     [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object> Attributes { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -21,7 +21,7 @@ public class DxButton : ComponentBase
         builder.AddAttribute(3, "class", CssClass);
         builder.AddAttribute(4, "onclick", Click);
         RenderFragment text = b => b.AddContent(0, Text);
-        if (ChildContent != null) builder.AddContent(5, ChildContent(text)); else builder.AddContent(6, text);
+        builder.AddContent(5, ChildContent ?? text);
         builder.CloseElement();
     }
 }

@@ -52,6 +52,7 @@ public class AdministrationTests
 
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent == "CREAR USUARIO").Click());
         dialogs.WaitForAssertion(() => dialogs.Find("#nombre"));
+        Assert.Equal("", dialogs.Find("#rol option").GetAttribute("value"));
         dialogs.Find("#nombre").Change("Nora Nueva");
         dialogs.Find("#email").Change("nora@daldanex.example");
         dialogs.Find("form").Submit();

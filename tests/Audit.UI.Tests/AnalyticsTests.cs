@@ -1,5 +1,7 @@
+using Audit.UI.Pages.Audit_Analytics;
 using Audit.UI.Services;
 using Audit.UI.Shared.Utilities;
+using Bunit;
 using Xunit;
 
 namespace Audit.UI.Tests;
@@ -40,5 +42,18 @@ public class AnalyticsTests
         Assert.Equal(settlement.i_impacto, lines.Sum(l => l.impacto));
         Assert.Equal(lines.Where(l => l.tieneIncidencias).Select(l => l.idDetalle), issueLines.Select(l => l.idDetalle));
         Assert.NotEmpty(issueLines);
+    }
+
+    [Fact]
+    public async Task A_new_settlement_query_forgets_the_ticked_rows_so_the_download_holds_the_settlements_it_found()
+    {
+        var (backend, ctx, page) = await TestSupport.Query<Analytics>(Group1);
+        using var _b = backend;
+        using var _c = ctx;
+
+        await page.InvokeAsync(() => page.FindAll(".dxbl-grid-table tbody tr")[0].QuerySelector(".rz-chkbox")!.Click());
+        await page.InvokeAsync(() => page.Find("form").SubmitAsync());
+        var rows = await TestSupport.Download(ctx, page);
+        Assert.Equal((await LiquidacionesService.GetLiquidacionesAsync(Group1, true)).Count(), rows.Count - 1);
     }
 }

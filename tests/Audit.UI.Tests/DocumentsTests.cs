@@ -95,6 +95,39 @@ public class DocumentsTests
     }
 
     [Fact]
+    public async Task A_new_query_forgets_the_ticked_rows_so_the_download_holds_the_rows_it_found()
+    {
+        var (backend, ctx, page) = await Query(onlyIssues: false);
+        using var _b = backend;
+        using var _c = ctx;
+
+        foreach (var i in new[] { 0, 1 })
+            await page.InvokeAsync(() => page.FindAll(".dxbl-grid-table tbody tr")[i].QuerySelector(".rz-chkbox")!.Click());
+        Assert.Equal(2, (await page.Instance.GetDocumentsToDownload()).Count());
+        await page.InvokeAsync(() => page.Find("form").SubmitAsync());
+
+        var found = await DocumentService.GetDocumentsAsync(Both2025And2026(ctx), false);
+        Assert.Equal(found.Select(d => d.id).Order(), (await page.Instance.GetDocumentsToDownload()).Select(d => d.id).Order());
+    }
+
+    [Fact]
+    public async Task Ticking_Revisado_is_kept_after_a_new_query_and_a_refused_save_unticks_it()
+    {
+        var (backend, ctx, page) = await Query(onlyIssues: false);
+        using var _b = backend;
+        using var _c = ctx;
+
+        await page.InvokeAsync(() => page.FindAll(".dxbl-grid-table tbody tr")[0].QuerySelectorAll(".rz-chkbox")[1].Click());
+        await TestSupport.Until(() => backend.Requests.Any(r => r.StartsWith("PUT /ExpenseCheck")));
+        await page.InvokeAsync(() => page.Find("form").SubmitAsync());
+        page.WaitForAssertion(() => Assert.Equal("true", page.FindAll(".dxbl-grid-table tbody tr")[0].QuerySelectorAll(".rz-chkbox")[1].GetAttribute("aria-checked")));
+
+        var unknown = new DocumentDTO { id = 999999 };
+        await page.InvokeAsync(() => page.Instance.RevisadoChanged(true, unknown));
+        Assert.False(unknown.Revisado);
+    }
+
+    [Fact]
     public async Task FetchCountData_refuses_above_the_maximum_and_warns_above_the_warning_count()
     {
         var count = 0;

@@ -62,6 +62,21 @@ public class LocalizationAndExcelTests
     }
 
     [Fact]
+    public void The_static_and_dynamic_pivots_write_amounts_as_numbers_in_Spanish_and_the_dynamic_one_under_its_headers()
+    {
+        TestSupport.UseLanguage("es-ES");
+        var data = new[] { new ReportingDTO { Año = 2024, Gasto = "Hoteles", Proveedor = "NH", Importe = 12.5m, Gastos = 1 } };
+
+        var pivot = TestSupport.ReadSheet(PivotHelper.CreatePivotStatic(data));
+        Assert.Equal(new[] { "Hoteles", "", "1", "12.5", "1", "12.5" }, pivot[2]);
+        Assert.Equal(new[] { "", "NH", "1", "12.5", "1", "12.5" }, pivot[3]);
+
+        var dynamic = TestSupport.ReadSheet(PivotHelper.CreateDynamic(data));
+        Assert.Equal(new[] { "Cantidad gastos", "Proveedor", "Gastos", "Año", "Importe" }, dynamic[0]);
+        Assert.Equal(new[] { "1", "NH", "Hoteles", "2024", "12.5" }, dynamic[1]);
+    }
+
+    [Fact]
     public async Task GetDocumentsAsync_posts_the_filter_and_reads_the_gzip_answer()
     {
         TestSupport.UseLanguage("es-ES");

@@ -14,7 +14,8 @@ public class ReportsTests
         var handler = new FakeHandler((_, _) => FakeHandler.Json(
             "[{\"Año\":2025,\"Mes\":12,\"Empleado\":\"Ana\",\"CantidadTickets\":1,\"SumaImportes\":10.5}," +
             "{\"Año\":2025,\"Mes\":1,\"Empleado\":\"Ana\",\"CantidadTickets\":2,\"SumaImportes\":20}," +
-            "{\"Año\":2025,\"Mes\":3,\"Empleado\":\"Luis\",\"CantidadTickets\":3,\"SumaImportes\":30}]"));
+            "{\"Año\":2025,\"Mes\":3,\"Empleado\":\"Luis\",\"CantidadTickets\":3,\"SumaImportes\":30}," +
+            "{\"Año\":2025,\"Mes\":null,\"Empleado\":\"Luis\",\"CantidadTickets\":1,\"SumaImportes\":5}]"));
         _ = new ReportingService(handler.Client());
 
         TestSupport.UseLanguage("es-ES");
@@ -22,9 +23,10 @@ public class ReportsTests
         TestSupport.UseLanguage("en-US");
         var english = await ReportingService.GetDataFechasAsync(Group1);
 
-        Assert.Equal(new[] { "01 Enero", "03 Marzo", "12 Diciembre" }, spanish.Select(d => d.MesText));
-        Assert.Equal(new[] { "01 January", "03 March", "12 December" }, english.Select(d => d.MesText));
-        Assert.Equal(new int?[] { 2, 3, 1 }, spanish.Select(d => d.CantidadTickets));
+        Assert.Equal(new[] { null, "01 Enero", "03 Marzo", "12 Diciembre" }, spanish.Select(d => d.MesText));
+        Assert.Equal(new[] { null, "01 January", "03 March", "12 December" }, english.Select(d => d.MesText));
+        Assert.Equal(new int?[] { 1, 2, 3, 1 }, spanish.Select(d => d.CantidadTickets));
+        Assert.Equal(new[] { "Luis", "2025", "", "1", "5" }, TestSupport.ReadSheet(PivotHelper.Create(english))[3]);
         Assert.Equal("http://api.test/reporting/GetFecha", handler.Requests[0].Request.RequestUri.ToString());
     }
 

@@ -3,6 +3,7 @@ using System.Net;
 using Audit.UI.Resources;
 using Audit.UI.Services;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Radzen;
 using Microsoft.Extensions.DependencyInjection;
 using DocumentFormat.OpenXml.Packaging;
@@ -53,6 +54,31 @@ public static class TestSupport
         ctx.Services.AddRadzenComponents();
         ctx.Services.AddSingleton(sp => new LanguageService(client, sp.GetRequiredService<LocalStorageService>(), sp.GetRequiredService<IStringLocalizer<Resource>>()));
         return ctx;
+    }
+
+    /// <summary>The page rendered over a signed-in administrator's back end, its form submitted with the given companies and dates.</summary>
+    public static async Task<(Backend, BunitContext, IRenderedComponent<T>)> Query<T>(Audit.UI.Shared.Utilities.Filter values) where T : IComponent
+    {
+        var backend = new Backend();
+        var (client, tokens) = await backend.SignIn("admin", "Admin123!");
+        var ctx = Blazor(client);
+        ctx.Services.AddSingleton<ILoginService>(tokens);
+        ctx.Services.AddSingleton(tokens);
+        var filter = ctx.Services.GetRequiredService<Audit.UI.Shared.Utilities.Filter>();
+        filter.InitializeAsync();
+        (filter.customers, filter.Desde, filter.Hasta) = (values.customers, values.Desde, values.Hasta);
+        var page = ctx.Render<T>();
+        page.WaitForAssertion(() => page.Find("button[type=submit]"));
+        await page.InvokeAsync(() => page.Find("form").SubmitAsync());
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".dxbl-grid-table tbody tr")));
+        return (backend, ctx, page);
+    }
+
+    /// <summary>Clicks the page's download button and reads the sheet that it hands to saveAsFile.</summary>
+    public static async Task<List<List<string>>> Download<T>(BunitContext ctx, IRenderedComponent<T> page) where T : IComponent
+    {
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains(LanguageService.DESCARGAR)).ClickAsync(new()));
+        return ReadSheet(Convert.FromBase64String((string)ctx.JSInterop.Invocations["saveAsFile"].Single().Arguments[1]!));
     }
 
     /// <summary>Waits (up to ten seconds) for what the back end does outside any render.</summary>

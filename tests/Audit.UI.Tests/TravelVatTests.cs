@@ -63,4 +63,24 @@ public class TravelVatTests
         }
         Assert.Contains(detail, d => d.TipoProveedor == "Hoteles");
     }
+
+    [Fact]
+    public async Task A_company_row_expands_to_its_supplier_types_under_their_own_headers()
+    {
+        using var backend = new Backend();
+        var (client, _) = await backend.SignIn("admin", "Admin123!");
+        using var ctx = TestSupport.Blazor(client);
+        Group1(ctx.Services.GetRequiredService<Filter>());
+
+        var page = ctx.Render<GastosViaje>();
+        page.WaitForAssertion(() => page.Find(".dxbl-tabs-content form"));
+        await page.InvokeAsync(() => page.FindAll(".dxbl-tabs-item").Single(t => t.TextContent == LanguageService.SOCIEDADES).Click());
+        await page.InvokeAsync(() => page.Find(".dxbl-tabs-content form").SubmitAsync());
+        page.WaitForAssertion(() => page.Find(".dxbl-tabs-content .dxbl-grid-expand-btn"));
+        await page.InvokeAsync(() => page.Find(".dxbl-tabs-content .dxbl-grid-expand-btn").Click());
+
+        page.WaitForAssertion(() => Assert.Equal(
+            new[] { LanguageService.GASTO, LanguageService.IVA_RECUPERABLE, LanguageService.IVA_RECUPERADO, LanguageService.PORCENTAJE_RECUPERADO },
+            page.FindAll(".dxbl-grid-detail-row th").Select(th => th.TextContent.Trim())));
+    }
 }

@@ -1,5 +1,10 @@
+using Audit.UI.Pages.RecuperacionIVA;
+using Audit.UI.Pages.RecuperacionIVA.GastosViaje;
 using Audit.UI.Services;
 using Audit.UI.Shared.Utilities;
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using Radzen;
 using Xunit;
 
 namespace Audit.UI.Tests;
@@ -30,7 +35,38 @@ public class VatTests
         Assert.NotEmpty(tickets);
         Assert.Equal(invoice.Importe, tickets.Sum(t => t.Importe));
         Assert.Equal(invoice.CuotaIVA, tickets.Sum(t => t.CuotaIVA));
-        Assert.All(tickets, t => Assert.Equal(t.IdTicket, t.IdFactura));
+    }
+
+    [Fact]
+    public async Task The_eye_on_each_ticket_of_an_international_invoice_opens_that_ticket()
+    {
+        var (backend, ctx, page) = await TestSupport.Query<Internacional>(Group1);
+        using var _b = backend;
+        using var _c = ctx;
+        var opened = new List<object>();
+        ctx.Services.GetRequiredService<DialogService>().OnOpen += (_, _, parameters, _) => opened.Add(parameters["DocumentId"]);
+
+        await page.InvokeAsync(() => page.Find(".dxbl-grid-expand-btn").Click());
+        page.WaitForAssertion(() => Assert.True(page.FindAll(".dxbl-grid-detail-row tbody tr").Count > 1));
+        var tickets = page.FindAll(".dxbl-grid-detail-row tbody tr").Select(r => (object)int.Parse(r.QuerySelector("td")!.TextContent)).ToList();
+        for (var i = 0; i < tickets.Count; i++)
+            await page.InvokeAsync(() => page.FindAll(".dxbl-grid-detail-row tbody tr")[i].QuerySelectorAll("svg").Last().Click());
+
+        Assert.Equal(tickets, opened);
+    }
+
+    [Fact]
+    public async Task A_new_water_bill_query_forgets_the_ticked_rows_so_the_download_holds_the_bills_it_found()
+    {
+        var (backend, ctx, page) = await TestSupport.Query<FacturaAgua>(Group1);
+        using var _b = backend;
+        using var _c = ctx;
+        _ = new AguaService(ctx.Services.GetRequiredService<HttpClient>());
+
+        await page.InvokeAsync(() => page.FindAll(".dxbl-grid-table tbody tr")[0].QuerySelector(".rz-chkbox")!.Click());
+        await page.InvokeAsync(() => page.Find("form").SubmitAsync());
+        var rows = await TestSupport.Download(ctx, page);
+        Assert.Equal((await AguaService.GetFacturas(Group1, false)).Count(), rows.Count - 1);
     }
 
     [Fact]

@@ -109,6 +109,7 @@ namespace Audit.UI.Pages.RecuperacionIVA
             try
             {
                 Items = await AguaService.GetFacturas(filter, showOnlyIssues);
+                selectedItems.Clear();
                 GridPageSize = Items.Count();
             }
             catch (HttpRequestException)

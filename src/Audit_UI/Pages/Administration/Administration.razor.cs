@@ -468,6 +468,7 @@ namespace Audit.UI.Pages
                     contextBuilder.AddAttribute(92, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => userModel.rol));
                     contextBuilder.AddAttribute(93, "ChildContent", (RenderFragment)(optionContextBuilder =>
                     {
+                        optionContextBuilder.AddMarkupContent(94, "<option value>Seleccione un rol</option>");
                         foreach (var rol in roles)
                         {
                             optionContextBuilder.OpenElement(93, "option");

@@ -94,7 +94,7 @@ namespace Audit.UI.Services
                                 SumaImportes = d.SumaImportes
                             }).ToList().OrderBy(d => d.Mes).ToList();
 
-                        foreach(var dato in resultToReturn)
+                        foreach(var dato in resultToReturn.Where(d => d.MesText != null))
                         {
                             var m1 = dato.MesText.Substring(0, 3).ToUpper();
                             var m2 = dato.MesText.Substring(3).ToUpper();

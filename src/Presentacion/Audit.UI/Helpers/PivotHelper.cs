@@ -406,7 +406,7 @@ public static class PivotHelper
 
                 rowData.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(row.Empleado) });
                 rowData.Append(new Cell { DataType = CellValues.Number, CellValue = new CellValue(row.Año != null ? row.Año.ToString() : "") });
-                rowData.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(row.MesText.Substring(3)) });
+                rowData.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(row.MesText?.Substring(3)) });
                 rowData.Append(new Cell { DataType = CellValues.Number, CellValue = new CellValue(row.CantidadTickets != null ? row.CantidadTickets.ToString() : "0") });
                 rowData.Append(new Cell { DataType = CellValues.Number, CellValue = new CellValue(row.SumaImportes?.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? "0") });
                 sheetData.AppendChild(rowData);
@@ -707,7 +707,7 @@ public static class PivotHelper
                     });
                     rowCategoria.Append(new Cell
                     {
-                        CellValue = new CellValue(totalAño.TotalImporte.ToString()),
+                        CellValue = new CellValue(totalAño.TotalImporte.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                         DataType = CellValues.Number
                     });
                 }
@@ -719,7 +719,7 @@ public static class PivotHelper
                 });
                 rowCategoria.Append(new Cell
                 {
-                    CellValue = new CellValue(categoria.TotalImporteGeneral.ToString()),
+                    CellValue = new CellValue(categoria.TotalImporteGeneral.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                     DataType = CellValues.Number
                 });
 
@@ -744,7 +744,7 @@ public static class PivotHelper
                         });
                         rowProveedor.Append(new Cell
                         {
-                            CellValue = new CellValue(datosAño.Importe.ToString()),
+                            CellValue = new CellValue(datosAño.Importe.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                             DataType = CellValues.Number
                         });
                     }
@@ -756,7 +756,7 @@ public static class PivotHelper
                     });
                     rowProveedor.Append(new Cell
                     {
-                        CellValue = new CellValue(proveedor.TotalImporteProveedor.ToString()),
+                        CellValue = new CellValue(proveedor.TotalImporteProveedor.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                         DataType = CellValues.Number
                     });
 
@@ -798,6 +798,11 @@ public static class PivotHelper
             // CABECERA 
             Row headerRow = new Row();
             sheetData.AppendChild(headerRow);
+            headerRow.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(LanguageService.CANTIDAD_GASTOS) });
+            headerRow.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(LanguageService.PROVEEDOR) });
+            headerRow.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(LanguageService.GASTOS) });
+            headerRow.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(LanguageService.AÑO) });
+            headerRow.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue(LanguageService.IMPORTE) });
             foreach (var row in data)
             {
                 headerRow = new Row();
@@ -824,7 +829,7 @@ public static class PivotHelper
                 });
                 headerRow.Append(new Cell
                 {
-                    CellValue = new CellValue(row.Importe.ToString()),
+                    CellValue = new CellValue(row.Importe.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                     DataType = CellValues.Number
                 });
 

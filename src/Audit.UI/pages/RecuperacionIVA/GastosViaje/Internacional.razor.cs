@@ -362,7 +362,7 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
                             link.AddAttribute(187, "style", "cursor: pointer");
                             link.AddEventStopPropagationAttribute(188, "onclick", true);
                             link.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(189, "onclick",
-                                EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => OpenDocument(item.IdFactura)));
+                                EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => OpenDocument(item.IdTicket)));
                             link.AddAttribute(190, "xmlns", "http:www.w3.org/2000/svg");
                             link.AddAttribute(191, "width", "1.5em");
                             link.AddAttribute(192, "height", "1.5em");

@@ -511,6 +511,7 @@ namespace Audit.UI.Pages.Audit_Analytics
             }
 
             Items = await DocumentService.GetDocumentsAsync(filter, showOnlyIssues);
+            selectedItems.Clear();
 
             GridPageSize = Items.Count();
 
@@ -575,12 +576,13 @@ namespace Audit.UI.Pages.Audit_Analytics
             isDownloading = false;
         }
 
-        public async void RevisadoChanged(bool value, object data)
+        public async Task RevisadoChanged(bool value, object data)
         {
             if (data is DocumentDTO item)
             {
                 item.Revisado = value;
-                await client.PutAsync($"ExpenseCheck?idTicket={item.id}&revisado={value.ToString()}", null);
+                if (!(await client.PutAsync($"ExpenseCheck?idTicket={item.id}&revisado={value.ToString()}", null)).IsSuccessStatusCode)
+                    item.Revisado = !value;
             }
         }
 

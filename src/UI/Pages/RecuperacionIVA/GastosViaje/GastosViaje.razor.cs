@@ -651,11 +651,11 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
             AddDetailGrid(builder, CurrentDetailsRowSociedad, columns =>
             {
                 AddDetailColumn<TableIvaSociedadesDTO>(columns, 0, "TipoProveedor", LanguageService.GASTO, "120px");
-                AddDetailColumn<TableIvaSociedadesDTO>(columns, 1, "IvaRecuperable", LanguageService.IMPORTE, "110px",
+                AddDetailColumn<TableIvaSociedadesDTO>(columns, 1, "IvaRecuperable", LanguageService.IVA_RECUPERABLE, "110px",
                     context => cell => cell.AddContent(0, HelperService.ApplyNumberFormat(context.IvaRecuperable) + " €"));
-                AddDetailColumn<TableIvaSociedadesDTO>(columns, 2, "IvaRecuperado", LanguageService.IMPORTE, "110px",
+                AddDetailColumn<TableIvaSociedadesDTO>(columns, 2, "IvaRecuperado", LanguageService.IVA_RECUPERADO, "110px",
                     context => cell => cell.AddContent(0, HelperService.ApplyNumberFormat(context.IvaRecuperado) + " €"));
-                AddDetailColumn<TableIvaSociedadesDTO>(columns, 3, "PorcentajeRecuperado", LanguageService.IMPORTE, "110px",
+                AddDetailColumn<TableIvaSociedadesDTO>(columns, 3, "PorcentajeRecuperado", LanguageService.PORCENTAJE_RECUPERADO, "110px",
                     context => cell => cell.AddContent(0, HelperService.ApplyNumberFormat(context.PorcentajeRecuperado) + " %"));
             });
         };

@@ -77,7 +77,7 @@ namespace Audit.UI.Shared.Components
             builder.AddComponentParameter(1, "CssClass", "btn btn-blanco");
             builder.AddComponentParameter(2, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, callback));
             builder.AddComponentParameter(3, "title", title);
-            builder.AddAttribute(4, "ChildContent", (RenderFragment<RenderFragment>)(_ => content));
+            builder.AddAttribute(4, "ChildContent", content);
             builder.CloseComponent();
             builder.CloseRegion();
         }
