@@ -24,18 +24,11 @@ public class DocumentsTests
 
     private static async Task<(Backend, BunitContext, IRenderedComponent<Documents>)> Query(bool onlyIssues)
     {
-        var backend = new Backend();
-        var (client, tokens) = await backend.SignIn("admin", "Admin123!");
-        var ctx = TestSupport.Blazor(client);
-        ctx.Services.AddSingleton<ILoginService>(tokens);
-        ctx.Services.AddSingleton(tokens);
-        Both2025And2026(ctx);
-        var page = ctx.Render<Documents>();
-        page.WaitForAssertion(() => page.Find("button[type=submit]"));
-        if (!onlyIssues) await page.InvokeAsync(() => page.FindAll(".filters-container .rz-chkbox").Last().Click());
-        await page.InvokeAsync(() => page.Find("form").Submit());
+        var query = await TestSupport.Query<Documents>(new Filter { customers = new List<int> { 1, 2 }, Desde = new DateTime(2025, 1, 1), Hasta = new DateTime(2026, 12, 31) },
+            onlyIssues ? null : page => page.InvokeAsync(() => page.FindAll(".filters-container .rz-chkbox").Last().Click()));
+        var (_, _, page) = query;
         page.WaitForAssertion(() => Assert.DoesNotContain("Total: 0", page.Find("tfoot").TextContent));
-        return (backend, ctx, page);
+        return query;
     }
 
     [Fact]

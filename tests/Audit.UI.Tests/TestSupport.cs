@@ -56,8 +56,10 @@ public static class TestSupport
         return ctx;
     }
 
-    /// <summary>The page rendered over a signed-in administrator's back end, its form submitted with the given companies and dates.</summary>
-    public static async Task<(Backend, BunitContext, IRenderedComponent<T>)> Query<T>(Audit.UI.Shared.Utilities.Filter values) where T : IComponent
+    /// <summary>The page rendered over a signed-in administrator's back end, its form submitted with the given companies and dates
+    /// (after what beforeSubmit does on the page).</summary>
+    public static async Task<(Backend, BunitContext, IRenderedComponent<T>)> Query<T>(Audit.UI.Shared.Utilities.Filter values,
+        Func<IRenderedComponent<T>, Task> beforeSubmit = null) where T : IComponent
     {
         var backend = new Backend();
         var (client, tokens) = await backend.SignIn("admin", "Admin123!");
@@ -69,6 +71,7 @@ public static class TestSupport
         (filter.customers, filter.Desde, filter.Hasta) = (values.customers, values.Desde, values.Hasta);
         var page = ctx.Render<T>();
         page.WaitForAssertion(() => page.Find("button[type=submit]"));
+        if (beforeSubmit != null) await beforeSubmit(page);
         await page.InvokeAsync(() => page.Find("form").SubmitAsync());
         page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".dxbl-grid-table tbody tr")));
         return (backend, ctx, page);
