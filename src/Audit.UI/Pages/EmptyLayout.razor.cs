@@ -13,15 +13,15 @@ namespace Audit.UI.Pages
 {
     public class EmptyLayout : LayoutComponentBase
     {
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "div");
-            __builder.AddAttribute(1, "class", "main");
-            __builder.OpenElement(2, "div");
-            __builder.AddAttribute(3, "class", "content px-4");
-            __builder.AddContent(4, Body);
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "main");
+            builder.OpenElement(2, "div");
+            builder.AddAttribute(3, "class", "content px-4");
+            builder.AddContent(4, Body);
+            builder.CloseElement();
+            builder.CloseElement();
         }
     }
 }

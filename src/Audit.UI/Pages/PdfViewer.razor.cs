@@ -21,29 +21,29 @@ namespace Audit.UI.Pages
     [Route("/Document/{documentId:int}")]
     public class Pdf : ComponentBase
     {
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.AddMarkupContent(0, "<style>\r\n    #contenedor-pdf {\r\n        height: 100% !important;\r\n        margin: 0 auto !important;\r\n    }\r\n    .content {\r\n        padding: 0 !important;\r\n        height: 100vh;\r\n    }\r\n\r\n    .px-4 {\r\n        padding: 0 !important;\r\n    }\r\n\r\n    embed {\r\n        padding: 0 !important;\r\n    }\r\n</style>");
+            builder.AddMarkupContent(0, "<style>\r\n    #contenedor-pdf {\r\n        height: 100% !important;\r\n        margin: 0 auto !important;\r\n    }\r\n    .content {\r\n        padding: 0 !important;\r\n        height: 100vh;\r\n    }\r\n\r\n    .px-4 {\r\n        padding: 0 !important;\r\n    }\r\n\r\n    embed {\r\n        padding: 0 !important;\r\n    }\r\n</style>");
             if (!string.IsNullOrEmpty(pdfURL) || !string.IsNullOrEmpty(Factura))
             {
-                __builder.OpenElement(1, "div");
-                __builder.AddAttribute(2, "class", "row");
-                __builder.AddAttribute(3, "id", "contenedor-pdf");
+                builder.OpenElement(1, "div");
+                builder.AddAttribute(2, "class", "row");
+                builder.AddAttribute(3, "id", "contenedor-pdf");
                 if (esFactura)
                 {
-                    __builder.OpenElement(4, "embed");
-                    __builder.AddAttribute(5, "src", Factura);
-                    __builder.AddAttribute(6, "class", "col-12");
-                    __builder.CloseElement();
+                    builder.OpenElement(4, "embed");
+                    builder.AddAttribute(5, "src", Factura);
+                    builder.AddAttribute(6, "class", "col-12");
+                    builder.CloseElement();
                 }
                 else
                 {
-                    __builder.OpenElement(7, "embed");
-                    __builder.AddAttribute(8, "src", pdfURL);
-                    __builder.AddAttribute(9, "class", "col-12");
-                    __builder.CloseElement();
+                    builder.OpenElement(7, "embed");
+                    builder.AddAttribute(8, "src", pdfURL);
+                    builder.AddAttribute(9, "class", "col-12");
+                    builder.CloseElement();
                 }
-                __builder.CloseElement();
+                builder.CloseElement();
             }
         }
 

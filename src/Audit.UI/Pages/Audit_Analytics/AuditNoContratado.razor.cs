@@ -18,37 +18,37 @@ namespace Audit.UI.Pages.Audit_Analytics
                 {
                     ImageUrl = "images/busin.webp",
                     FallbackImageUrl = "images/busin.jpg",
-                    OverlayText = global::LanguageService.INTEGRACION_CON_APPS,
-                    CardText = global::LanguageService.AUDIT_NO_CONTRATADO_TEXT1
+                    OverlayText = LanguageService.INTEGRACION_CON_APPS,
+                    CardText = LanguageService.AUDIT_NO_CONTRATADO_TEXT1
                 },
                 new CardItem
                 {
                     ImageUrl = "images/Alerta_pc.webp",
                     FallbackImageUrl = "images/Alerta_pc.jpg",
-                    OverlayText = global::LanguageService.ANALISIS_GASTOS,
-                    CardText = global::LanguageService.AUDIT_NO_CONTRATADO_TEXT2
+                    OverlayText = LanguageService.ANALISIS_GASTOS,
+                    CardText = LanguageService.AUDIT_NO_CONTRATADO_TEXT2
                 },
                 new CardItem
                 {
                     ImageUrl = "images/laptop-control.webp",
                     FallbackImageUrl = "images/laptop-control.jpg",
-                    OverlayText = global::LanguageService.IDENTIFICACION_INCIDENCIAS,
+                    OverlayText = LanguageService.IDENTIFICACION_INCIDENCIAS,
                     Subsections = new List<Subsection>
                     {
-                        new Subsection { Text = global::LanguageService.VALIDACION_DATOS_Y_DOCUMENTOS },
-                        new Subsection { Text = global::LanguageService.DETECCION_INCIDENCIAS },
-                        new Subsection { Text = global::LanguageService.REPORTE_AL_CLIENTE }
+                        new Subsection { Text = LanguageService.VALIDACION_DATOS_Y_DOCUMENTOS },
+                        new Subsection { Text = LanguageService.DETECCION_INCIDENCIAS },
+                        new Subsection { Text = LanguageService.REPORTE_AL_CLIENTE }
                     }
                 }
             };
 
             builder.OpenComponent<ServicioNoContratado>(0);
-            builder.AddComponentParameter(1, "Title", global::LanguageService.SERVICIO_NO_CONTRATADO);
-            builder.AddComponentParameter(2, "HeaderMessage", global::LanguageService.AUDIT_NO_CONTRATADO_TEXT3);
+            builder.AddComponentParameter(1, "Title", LanguageService.SERVICIO_NO_CONTRATADO);
+            builder.AddComponentParameter(2, "HeaderMessage", LanguageService.AUDIT_NO_CONTRATADO_TEXT3);
             builder.AddComponentParameter(3, "SectionCol2ImageUrl", "images/teclado-white.webp");
             builder.AddComponentParameter(4, "SectionCol2FallbackImageUrl", "images/teclado-white.jpg");
-            builder.AddComponentParameter(5, "SectionCol2OverlayText", global::LanguageService.PLATAFORMA_GESTION);
-            builder.AddComponentParameter(6, "SectionCol2Text", global::LanguageService.AUDIT_NO_CONTRATADO_TEXT4);
+            builder.AddComponentParameter(5, "SectionCol2OverlayText", LanguageService.PLATAFORMA_GESTION);
+            builder.AddComponentParameter(6, "SectionCol2Text", LanguageService.AUDIT_NO_CONTRATADO_TEXT4);
             builder.AddComponentParameter(7, "SectionCol2BottomImageUrl", "images/Ordenador.webp");
             builder.AddComponentParameter(8, "SectionCol2BottomFallbackImageUrl", "images/Ordenador.png");
             builder.AddComponentParameter(9, "Cards", cards);

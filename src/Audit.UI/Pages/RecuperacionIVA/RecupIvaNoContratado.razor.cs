@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
@@ -13,14 +14,14 @@ namespace Audit.UI.Pages.RecuperacionIVA
 {
     public class RecupIvaNoContratado : ComponentBase
     {
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<Audit.UI.Shared.Components.NoContratado.ServicioNoContratado>(0);
-            __builder.AddComponentParameter(1, "Title", global::LanguageService.SERVICIO_NO_CONTRATADO);
-            __builder.AddComponentParameter(2, "HeaderMessage", global::LanguageService.RECU_IVA_NO_CONTATADO_TEXT);
-            __builder.AddComponentParameter(3, "OnlyVideo", "https://www.youtube.com/embed/rN82ajOPQaU");
-            __builder.CloseComponent();
+            builder.OpenComponent<Audit.UI.Shared.Components.NoContratado.ServicioNoContratado>(0);
+            builder.AddComponentParameter(1, "Title", LanguageService.SERVICIO_NO_CONTRATADO);
+            builder.AddComponentParameter(2, "HeaderMessage", LanguageService.RECU_IVA_NO_CONTATADO_TEXT);
+            builder.AddComponentParameter(3, "OnlyVideo", "https://www.youtube.com/embed/rN82ajOPQaU");
+            builder.CloseComponent();
         }
-        [global::Microsoft.AspNetCore.Components.InjectAttribute] private global::LanguageService LanguageService { get; set; }
+        [Inject] private LanguageService LanguageService { get; set; }
     }
 }

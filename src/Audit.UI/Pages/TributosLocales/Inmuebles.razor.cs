@@ -12,7 +12,7 @@ using Audit.UI.Shared.Components;
 using Audit.UI.Shared.Components.NoContratado;
 using Audit.UI.Shared.Utilities;
 using Cloudcrate.AspNetCore.Blazor.Browser.Storage;
-using global::Audit.Model.DTOs;
+using Audit.Model.DTOs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,5 +1,6 @@
 using Audit.UI.Services;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 
 
@@ -11,7 +12,7 @@ namespace Audit.UI.Shared.Components
         [Inject] IJSRuntime JS { get; set; }
         private bool _observerIsActive = false;
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
 
         }

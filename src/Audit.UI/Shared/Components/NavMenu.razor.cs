@@ -18,7 +18,7 @@ namespace Audit.UI.Shared.Components
         private bool Access = false;
 
         [Inject]
-        private global::LanguageService LanguageService { get; set; }
+        private LanguageService LanguageService { get; set; }
 
         [Inject]
         private IStringLocalizer<Resource> Localizer { get; set; }

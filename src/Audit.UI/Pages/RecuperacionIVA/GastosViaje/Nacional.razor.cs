@@ -99,9 +99,7 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
             IEnumerable<RecupIvaDTO> rows = selectedItems != null && selectedItems.Any() ? selectedItems : Items;
 
             foreach(RecupIvaDTO row in rows) {
-                var factura = row;
-                var url = await DocumentService.GetPdfFactura(row.IdFactura, true);
-                factura.URL = url;
+                row.URL = await DocumentService.GetPdfFactura(row.IdFactura, true);
             }
 
             excel = ExcelHelper.CreateGeneric<RecupIvaDTO>.Create(rows);
@@ -119,11 +117,11 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         }
 
         private async Task OpenDocument(int idTicket) {
-            await DialogService.OpenAsync<Pdf>($"{(global::LanguageService.DOCUMENTO)} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket } }
+            await DialogService.OpenAsync<Pdf>($"{LanguageService.DOCUMENTO} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket } }
                 , new DialogOptions() { Width = "1024px", Height = "768px", Resizable = true, Draggable = true });
         }
         private async Task OpenDocumentFactura(int idTicket) {
-            await DialogService.OpenAsync<Pdf>($"{(global::LanguageService.DOCUMENTO)} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket }, { "esFactura", true } }
+            await DialogService.OpenAsync<Pdf>($"{LanguageService.DOCUMENTO} {idTicket}", new Dictionary<string, object> { { "DocumentId", idTicket }, { "esFactura", true } }
                 , new DialogOptions() { Width = "1024px", Height = "768px", Resizable = true, Draggable = true });
         }
 

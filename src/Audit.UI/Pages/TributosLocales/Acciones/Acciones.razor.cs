@@ -22,27 +22,27 @@ namespace Audit.UI.Pages.TributosLocales
     [Route("/tributos/acciones")]
     public class Acciones : ComponentBase
     {
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<Microsoft.AspNetCore.Components.Web.PageTitle>(0);
-            __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) => {
-                __builder2.AddContent(2, global::LanguageService.ACCIONES);
+            builder.OpenComponent<Microsoft.AspNetCore.Components.Web.PageTitle>(0);
+            builder.AddAttribute(1, "ChildContent", (RenderFragment)(title => {
+                title.AddContent(2, LanguageService.ACCIONES);
             }
             ));
-            __builder.CloseComponent();
-            __builder.AddMarkupContent(3, "\r\n\r\n");
-            __builder.AddMarkupContent(4, "<style>\r\n    .dxbl-grid-filter-menu-funnel-btn > .dxbl-image {\r\n        display: inline-block;\r\n        width: 1em;\r\n        height: 1em;\r\n        --svg: url(\"data:image/svg+xml,%3Csvg xmlns='http://www.w3.org/2000/svg' viewBox='0 0 12 12'%3E%3Cpath fill='%23000' d='M1 2.5a.5.5 0 0 1 .5-.5h9a.5.5 0 0 1 0 1h-9a.5.5 0 0 1-.5-.5m2 3a.5.5 0 0 1 .5-.5h5a.5.5 0 0 1 0 1h-5a.5.5 0 0 1-.5-.5M5 8a.5.5 0 0 0 0 1h2a.5.5 0 0 0 0-1z'/%3E%3C/svg%3E\");\r\n        background-color: currentColor;\r\n        -webkit-mask-image: var(--svg);\r\n        mask-image: var(--svg);\r\n        -webkit-mask-repeat: no-repeat;\r\n        mask-repeat: no-repeat;\r\n        -webkit-mask-size: 100% 100%;\r\n        mask-size: 100% 100%;\r\n    }\r\n</style>");
+            builder.CloseComponent();
+            builder.AddMarkupContent(3, "\r\n\r\n");
+            builder.AddMarkupContent(4, "<style>\r\n    .dxbl-grid-filter-menu-funnel-btn > .dxbl-image {\r\n        display: inline-block;\r\n        width: 1em;\r\n        height: 1em;\r\n        --svg: url(\"data:image/svg+xml,%3Csvg xmlns='http://www.w3.org/2000/svg' viewBox='0 0 12 12'%3E%3Cpath fill='%23000' d='M1 2.5a.5.5 0 0 1 .5-.5h9a.5.5 0 0 1 0 1h-9a.5.5 0 0 1-.5-.5m2 3a.5.5 0 0 1 .5-.5h5a.5.5 0 0 1 0 1h-5a.5.5 0 0 1-.5-.5M5 8a.5.5 0 0 0 0 1h2a.5.5 0 0 0 0-1z'/%3E%3C/svg%3E\");\r\n        background-color: currentColor;\r\n        -webkit-mask-image: var(--svg);\r\n        mask-image: var(--svg);\r\n        -webkit-mask-repeat: no-repeat;\r\n        mask-repeat: no-repeat;\r\n        -webkit-mask-size: 100% 100%;\r\n        mask-size: 100% 100%;\r\n    }\r\n</style>");
             if (ACCES)
             {
-                __builder.OpenComponent<ServicioNoContratado>(5);
-                __builder.AddComponentParameter(6, "Title", "Servicio no disponible");
-                __builder.CloseComponent();
+                builder.OpenComponent<ServicioNoContratado>(5);
+                builder.AddComponentParameter(6, "Title", "Servicio no disponible");
+                builder.CloseComponent();
             }
             else
             {
-                __builder.OpenComponent<ServicioNoContratado>(7);
-                __builder.AddComponentParameter(8, "Title", "Servicio no contratado");
-                __builder.CloseComponent();
+                builder.OpenComponent<ServicioNoContratado>(7);
+                builder.AddComponentParameter(8, "Title", "Servicio no contratado");
+                builder.CloseComponent();
             }
         }
 

@@ -17,9 +17,9 @@ namespace Audit.UI.Pages.TributosLocales
 {
     public class DialogSujetoPasivo : ComponentBase
     {
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.AddMarkupContent(0, "<style>\r\n    #pruebaDialog .rz-dialog {\r\n        width: 50% !important;\r\n    }\r\n</style>");
+            builder.AddMarkupContent(0, "<style>\r\n    #pruebaDialog .rz-dialog {\r\n        width: 50% !important;\r\n    }\r\n</style>");
         }
         [Parameter]
         public EventCallback Evento { get; set; }
