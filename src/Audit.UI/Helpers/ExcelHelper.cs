@@ -43,11 +43,9 @@ public static class ExcelHelper
         stylesPart.Stylesheet.Fonts = fonts;
 
         // Otros elementos requeridos como Fills, Borders, etc.
-        var fills = new Fills(new Fill());
-        stylesPart.Stylesheet.Fills = fills;
+        stylesPart.Stylesheet.Fills = new Fills(new Fill());
 
-        var borders = new Borders(new Border());
-        stylesPart.Stylesheet.Borders = borders;
+        stylesPart.Stylesheet.Borders = new Borders(new Border());
 
         var cellFormats = new CellFormats( new CellFormat()); // Estilo base
         var boldFormat = new CellFormat { FontId = 1, ApplyFont = true };

@@ -569,9 +569,9 @@ namespace Audit.UI.Pages.Audit_Analytics
         private async Task OnDownloadClick()
         {
             isDownloading = true;
-            var esFenleVan = await UserInfoService.esDaldanexInter();
+            var daldanexInter = await UserInfoService.esDaldanexInter();
             var fileName = $"Tickets_{DateTime.Now:ddMMyyyyhhmmss}.xlsx";
-            var bytes = ExcelHelper.CreateGeneric<DocumentDTO>.Create(await GetDocumentsToDownload(), esFenleVan);
+            var bytes = ExcelHelper.CreateGeneric<DocumentDTO>.Create(await GetDocumentsToDownload(), daldanexInter);
             await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(bytes));
             isDownloading = false;
         }
@@ -683,8 +683,7 @@ namespace Audit.UI.Pages.Audit_Analytics
             foreach (var docDup in docsDups)
             {
                 var doc = result.FirstOrDefault(x => x.id == docDup.id);
-                var idOriginal = await DocumentService.GetMatchWitoutIncidences(docDup.id);
-                doc.MatchIdTicketOriginal = idOriginal;
+                doc.MatchIdTicketOriginal = await DocumentService.GetMatchWitoutIncidences(docDup.id);
             }
 
             // --- 3. Batch para documentos duplicados ---

@@ -254,7 +254,7 @@ public partial class Index
                 new BubbleDataSource()
                 {
                     Name = region,
-                    Value =item.Importe.HasValue?((decimal)Math. Truncate(item.Importe.Value)):decimal.Zero,
+                    Value =item.Importe.HasValue?Math.Truncate(item.Importe.Value):decimal.Zero,
                     Docs = item.Gastos,
                     Divisa = HelperService.DivisaFormat(UserInfoService.UserInfo.divisa),
                 }

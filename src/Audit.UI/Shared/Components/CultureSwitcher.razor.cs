@@ -43,7 +43,7 @@ namespace Audit.UI.Shared.Components
             foreach (var culture in supportedCultures)
             {
                 builder.OpenElement(3, "option");
-                builder.AddAttribute(4, "value", (object)culture);
+                builder.AddAttribute(4, "value", culture);
                 builder.AddContent(5, culture.DisplayName);
                 builder.CloseElement();
             }

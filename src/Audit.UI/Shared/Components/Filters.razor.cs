@@ -196,7 +196,7 @@ namespace Audit.UI.Shared.Components
             builder.AddAttribute(49, "DateFormat", "dd/MM/yyyy");
             builder.AddAttribute(50, "Culture", cultureInfo);
             builder.AddAttribute(51, "DateRender", new Action<Radzen.DateRenderEventArgs>(OnDateRender));
-            builder.AddAttribute(52, "Value", (object)Filter.Desde);
+            builder.AddAttribute(52, "Value", Filter.Desde);
             builder.AddAttribute(53, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, value => Filter.Desde = value));
             builder.AddAttribute(54, "ValueExpression", (Expression<Func<DateTime>>)(() => Filter.Desde));
             builder.CloseComponent();
@@ -215,7 +215,7 @@ namespace Audit.UI.Shared.Components
             builder.AddAttribute(66, "ShowCalendarWeek", true);
             builder.AddAttribute(67, "DateFormat", "dd/MM/yyyy");
             builder.AddAttribute(68, "Culture", cultureInfo);
-            builder.AddAttribute(69, "Value", (object)Filter.Hasta);
+            builder.AddAttribute(69, "Value", Filter.Hasta);
             builder.AddAttribute(70, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, value => Filter.Hasta = value));
             builder.AddAttribute(71, "ValueExpression", (Expression<Func<DateTime>>)(() => Filter.Hasta));
             builder.CloseComponent();
@@ -248,7 +248,7 @@ namespace Audit.UI.Shared.Components
                 builder.AddAttribute(89, "TextProperty", "tipo");
                 builder.AddAttribute(90, "ValueProperty", "id");
                 builder.AddAttribute(91, "Style", "margin-left: 8px; width: 250px");
-                builder.AddAttribute(92, "Value", (object)Filter.incidenceID);
+                builder.AddAttribute(92, "Value", Filter.incidenceID);
                 builder.AddAttribute(93, "ValueChanged", EventCallback.Factory.Create<int>(this, value => Filter.incidenceID = value));
                 builder.AddAttribute(94, "ValueExpression", (Expression<Func<int>>)(() => Filter.incidenceID));
                 builder.CloseComponent();

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
-using Object = System.Object;
 
 namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje;
 

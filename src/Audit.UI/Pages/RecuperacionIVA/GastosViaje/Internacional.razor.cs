@@ -124,7 +124,7 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
 
             // Grid principal de facturas
             builder.OpenComponent<DxGrid>(21);
-            builder.AddComponentParameter(22, "Data", (object)Items);
+            builder.AddComponentParameter(22, "Data", Items);
             builder.AddComponentParameter(23, "ShowGroupPanel", false);
             builder.AddComponentParameter(24, "AutoExpandAllGroupRows", true);
             builder.AddComponentParameter(25, "KeyboardNavigationEnabled", true);
