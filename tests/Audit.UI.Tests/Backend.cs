@@ -33,10 +33,12 @@ public class Backend : WebApplicationFactory<Program>
 
     private class Recorder(List<string> requests) : DelegatingHandler
     {
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             lock (requests) requests.Add($"{request.Method} {request.RequestUri.PathAndQuery}");
-            return base.SendAsync(request, cancellationToken);
+            // As over the browser's fetch, no answer comes at once: the page renders before its first request returns.
+            await Task.Yield();
+            return await base.SendAsync(request, cancellationToken);
         }
     }
 

@@ -67,7 +67,7 @@ public static class TestSupport
         ctx.Services.AddSingleton<ILoginService>(tokens);
         ctx.Services.AddSingleton(tokens);
         var filter = ctx.Services.GetRequiredService<Audit.UI.Shared.Utilities.Filter>();
-        filter.InitializeAsync();
+        await filter.InitializeAsync();
         (filter.customers, filter.Desde, filter.Hasta) = (values.customers, values.Desde, values.Hasta);
         var page = ctx.Render<T>();
         page.WaitForAssertion(() => page.Find("button[type=submit]"));
