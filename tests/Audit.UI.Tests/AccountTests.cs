@@ -45,5 +45,10 @@ public class AccountTests
 
         Assert.Equal("en-US", (await LanguageService.GetcultureInfo()).Name);
         ctx.JSInterop.VerifyInvoke("reloadPage");
+
+        ctx.Render<Audit.UI.Shared.Components.CustomLanguages>();
+        ctx.JSInterop.VerifyInvoke("observeDOMForInputChanges");
+        await ctx.DisposeComponentsAsync();
+        ctx.JSInterop.VerifyInvoke("disconnectObserver");
     }
 }

@@ -27,7 +27,7 @@ public class AdministrationTests
     [Fact]
     public async Task Saving_sends_the_permissions_of_the_changed_user_only()
     {
-        var (backend, ctx, _, page) = await Open();
+        var (backend, ctx, dialogs, page) = await Open();
         using var _backend = backend;
         using var _ctx = ctx;
 
@@ -41,6 +41,11 @@ public class AdministrationTests
         var (client, _) = await backend.SignIn("empleado", "Empleado123!");
         var permisos = (await new UserInfoService(client).GetUserInfoAsync()).Permisos;
         Assert.True(permisos.AUDIT && permisos.RECUPERACION_IVA && !permisos.CCPP);
+
+        dialogs.WaitForAssertion(() => Assert.Contains("Usuario modificado con éxito.", dialogs.Markup));
+        await dialogs.InvokeAsync(() => dialogs.FindAll("button").Last().Click());
+        dialogs.WaitForAssertion(() => Assert.Contains("Los usuarios han sido actualizados con éxito.", dialogs.Markup));
+        Assert.DoesNotContain("Usuario modificado con éxito.", dialogs.Markup);
     }
 
     [Fact]
@@ -59,5 +64,20 @@ public class AdministrationTests
 
         dialogs.WaitForAssertion(() => Assert.Contains("Por favor, completa todos los campos obligatorios.", dialogs.Markup));
         Assert.DoesNotContain(backend.Requests, r => r.Contains("CreateUser"));
+    }
+
+    [Fact]
+    public async Task A_reset_link_whose_request_fails_is_not_reported_as_an_invalid_email()
+    {
+        var (backend, ctx, dialogs, page) = await Open();
+        using var _ctx = ctx;
+
+        backend.Dispose();
+        await page.InvokeAsync(() => page.FindAll("tr").First(r => r.TextContent.Contains("empleado@")).QuerySelectorAll("button").First(b => b.TextContent.Contains("Cambiar")).Click());
+        dialogs.WaitForAssertion(() => dialogs.FindAll("button").First(b => b.TextContent == "Ok"));
+        await dialogs.InvokeAsync(() => dialogs.FindAll("button").First(b => b.TextContent == "Ok").Click());
+
+        await ctx.Renderer.UnhandledException.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.DoesNotContain("Email inválido", dialogs.Markup);
     }
 }

@@ -66,4 +66,22 @@ public class AuditDashboardTests
         }
         Assert.Equal(expected.MaxBy(e => decimal.Parse(e.Value.Amount.TrimEnd('€', ' '), new System.Globalization.CultureInfo("es-ES"))).Key, Figures(page)["Incidencia de mayor impacto"]);
     }
+
+    [Fact]
+    public async Task The_sector_tab_groups_the_suppliers_by_sector_and_empties_for_a_period_without_expenses()
+    {
+        var (backend, ctx, page, filter) = await Open();
+        using var _b = backend;
+        using var _c = ctx;
+        await page.InvokeAsync(() => page.FindAll(".dxbl-tabs-item")[5].Click());
+        var rows = () => page.FindAll(".dxbl-tabs-content .dxbl-grid-table > tbody > tr");
+
+        filter.Desde = new DateTime(2025, 1, 1);
+        await page.InvokeAsync(() => page.Find(".dxbl-tabs-content form").Submit());
+        page.WaitForAssertion(() => Assert.NotEmpty(rows()));
+
+        (filter.Desde, filter.Hasta) = (new DateTime(2010, 1, 1), new DateTime(2010, 12, 31));
+        await page.InvokeAsync(() => page.Find(".dxbl-tabs-content form").Submit());
+        page.WaitForAssertion(() => Assert.Empty(rows()));
+    }
 }

@@ -43,6 +43,7 @@ public class DocumentsTests
         Assert.All(expected, d => Assert.NotNull(d.idIncidencias));
         Assert.Contains($"Total: {expected.Count}", page.Find("tfoot").TextContent);
         Assert.Contains(expected[0].Liquidacion, page.Find(".dxbl-grid-table tbody").TextContent);
+        Assert.Equal(page.FindAll(".filters-container .rz-datepicker input")[0].Id, page.FindAll("label").First(l => l.TextContent == LanguageService.DESDE).GetAttribute("for"));
     }
 
     [Fact]
@@ -64,6 +65,14 @@ public class DocumentsTests
             Assert.Equal(duplicate.idIncidencias.Contains(21) ? "Duplicado mismo usuario" : "Duplicado otro usuario", duplicate.Origen);
         }
         Assert.All(rows, r => Assert.StartsWith("http://localhost:5080/pdf/file/ticket/" + r.id + "?sig=", r.URL));
+
+        duplicates[0].referencia = "FRA 12&13";
+        Assert.NotEmpty(await DocumentService.GetDuplicadoGridAsync(duplicates[0]));
+        Assert.Contains(backend.Requests, r => r.Contains("&referencia=FRA%2012%2613&"));
+
+        backend.Dispose();
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains(LanguageService.DESCARGAR)).ClickAsync(new()));
+        Assert.Contains(page.FindAll("button:not([disabled])"), b => b.TextContent.Contains(LanguageService.DESCARGAR));
     }
 
     [Fact]
@@ -131,14 +140,15 @@ public class DocumentsTests
         ctx.Services.AddRadzenComponents();
         var dialogs = ctx.Services.GetRequiredService<DialogService>();
         var opened = new List<string>();
-        dialogs.OnOpen += (title, _, _, _) => opened.Add(title);
+        var wait = "";
+        dialogs.OnOpen += (title, _, _, options) => { opened.Add(title); wait = ctx.Render(options.ChildContent(dialogs)).Markup; };
         var filter = new Filter { customers = new List<int> { 1 } };
 
         async Task<bool> Fetch(int documents)
         {
             count = documents;
             opened.Clear();
-            var fetch = DocumentService.FetchCountData(dialogs, 250000, 2000, 0.002, filter, true, false, true);
+            var fetch = DocumentService.FetchCountData(dialogs, 250000, 2000, 0.02, filter, true, false, true);
             await TestSupport.Until(() => fetch.IsCompleted || opened.Count > 0);
             if (!fetch.IsCompleted) dialogs.Close();
             return await fetch;
@@ -148,6 +158,7 @@ public class DocumentsTests
         Assert.Empty(opened);
         Assert.True(await Fetch(3000));
         Assert.Equal(new[] { "Advertencia" }, opened);
+        Assert.EndsWith(" 1:00 mints", wait);
         Assert.False(await Fetch(250001));
         Assert.Equal(new[] { "Error" }, opened);
     }

@@ -59,6 +59,10 @@ public class LocalizationAndExcelTests
         Assert.Equal(new[] { "Categoría", "Proveedor", "Cantidad gastos 2023", "Importe 2023", "Cantidad gastos 2024", "Importe 2024", "Total cantidad gastos", "Total importe" }, rows[0]);
         Assert.Equal(new[] { "Hoteles", "NH", "1", "100", "2", "75", "3", "175" }, rows[1]);
         Assert.Equal(new[] { "Taxis", "Uber", "0", "0", "1", "10", "1", "10" }, rows[2]);
+
+        var quarters = TestSupport.ReadSheet(PivotHelper.Create(new[] { (2025, 2), (2024, 4), (2025, 1), (2024, 3) }
+            .Select(q => new ReportingGastosDTO { Año = q.Item1, Trimestre = q.Item2, Categoria = "Viajes", Gasto = "Hoteles", Proveedor = "NH", Importe = 1m })));
+        Assert.Equal(new[] { "Importe Q3 2024", "Importe Q4 2024", "Importe Q1 2025", "Importe Q2 2025" }, quarters[0].Skip(3).Take(4));
     }
 
     [Fact]

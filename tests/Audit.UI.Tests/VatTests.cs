@@ -1,3 +1,5 @@
+using Audit.Model.DTOs;
+using Audit.UI.Pages;
 using Audit.UI.Pages.RecuperacionIVA;
 using Audit.UI.Pages.RecuperacionIVA.GastosViaje;
 using Audit.UI.Services;
@@ -53,6 +55,25 @@ public class VatTests
             await page.InvokeAsync(() => page.FindAll(".dxbl-grid-detail-row tbody tr")[i].QuerySelectorAll("svg").Last().Click());
 
         Assert.Equal(tickets, opened);
+        var unknown = new DocumentDTO { id = 999999 };
+        await page.InvokeAsync(() => page.Instance.RevisadoChanged(true, unknown));
+        Assert.False(unknown.Revisado);
+    }
+
+    [Fact]
+    public async Task On_the_domestic_page_a_refused_review_is_unticked_and_an_invoice_that_cannot_be_fetched_is_reported()
+    {
+        var (backend, ctx, page) = await TestSupport.Query<Nacional>(Group1);
+        using var _b = backend;
+        using var _c = ctx;
+        var unknown = new DocumentDTO { id = 999999 };
+        await page.InvokeAsync(() => page.Instance.RevisadoChanged(true, unknown));
+        Assert.False(unknown.Revisado);
+
+        var titles = new List<string>();
+        ctx.Services.GetRequiredService<DialogService>().OnOpen += (title, _, _, _) => titles.Add(title);
+        ctx.Render<Pdf>(p => p.Add(x => x.DocumentId, 999999).Add(x => x.esFactura, true));
+        await TestSupport.Until(() => titles.Contains("Error"));
     }
 
     [Fact]

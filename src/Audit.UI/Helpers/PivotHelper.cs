@@ -120,6 +120,7 @@ public static class PivotHelper
 
             var rawData = data
                 .GroupBy(d => new { d.Año, d.Trimestre })
+                .OrderBy(g => g.Key.Año).ThenBy(g => g.Key.Trimestre) // Asegurar el orden de los trimestres
                 .Select(g => new
                 {
                     Periodo = $"Q{g.Key.Trimestre} {g.Key.Año}",
@@ -129,11 +130,10 @@ public static class PivotHelper
                                     x => x.Sum(d => d.Importe ?? 0)
                                 )
                 })
-                .OrderBy(p => p.Periodo) // Asegurar el orden de los trimestres
                 .ToList();
 
             // 2. Extraer etiquetas ordenadas de trimestres
-            var trimestres = rawData.Select(p => p.Periodo).Distinct().OrderBy(p => p).ToList();
+            var trimestres = rawData.Select(p => p.Periodo).Distinct().ToList();
 
             // 3. Crear encabezados con estructura organizada
             foreach (var periodo in trimestres)

@@ -94,6 +94,7 @@ namespace Audit.UI.Pages
                         {
                             Console.WriteLine("Detalle : " + ex.InnerException.Message);
                         }
+                        await dialogService.Alert("Error en la petición: " + ex.Message, "Error");
                     }
                 }
                 else

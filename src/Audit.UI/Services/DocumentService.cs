@@ -125,7 +125,7 @@ public class DocumentService
         var fecha = doc.FechaTicket?.ToString("dd-MM-yyyy");
         var fechaFactura = doc.fraFecha?.ToString("dd-MM-yyyy");
         var total = doc.Importe?.ToString().Replace(",", ".");
-        var uri = $"duplicados?idGrupo={doc.idGrupo}&idCliente={doc.idCliente}&idTipo={doc.idTipo}&idTicket={doc.id}&idProveedor={doc.idProveedor}&idEstadoProveedor={doc.idEstadoProveedor}&referencia={doc.referencia}&fecha={fecha}&fraFecha={fechaFactura}&fraId={doc.fraId}&total_divisa={total}";
+        var uri = $"duplicados?idGrupo={doc.idGrupo}&idCliente={doc.idCliente}&idTipo={doc.idTipo}&idTicket={doc.id}&idProveedor={doc.idProveedor}&idEstadoProveedor={doc.idEstadoProveedor}&referencia={Uri.EscapeDataString(doc.referencia ?? string.Empty)}&fecha={fecha}&fraFecha={fechaFactura}&fraId={Uri.EscapeDataString(doc.fraId ?? string.Empty)}&total_divisa={total}";
         var response = await _client.GetAsync(uri);
 
         if (response.IsSuccessStatusCode)
@@ -286,7 +286,7 @@ public class DocumentService
         {
             if (docsCount >= warningDocuments)
             {
-                var totalSeconds = (docsCount * 0.002); // Calcular la cantidad de segundos:
+                var totalSeconds = (docsCount * secondsByRegister); // Calcular la cantidad de segundos:
 
                 // Convertir los segundos totales a minutos y segundos:
                 double minutes = Math.Floor(totalSeconds / 60);

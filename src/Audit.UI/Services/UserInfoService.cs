@@ -274,7 +274,7 @@ namespace Audit.UI.Services
 
             if (!httpResponse.IsSuccessStatusCode)
             {
-                throw new HttpRequestException($"Error al enviar el correo de restablecimiento de contraseña");
+                throw new HttpRequestException($"Error al enviar el correo de restablecimiento de contraseña", null, httpResponse.StatusCode);
             }
         }
 

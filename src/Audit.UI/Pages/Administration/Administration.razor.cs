@@ -278,7 +278,7 @@ namespace Audit.UI.Pages
             {
                 filter.InitializeAsync();
                 StateHasChanged();
-                LoadConfigUsers();
+                await LoadConfigUsers();
                 StateHasChanged();
 
             }
@@ -334,7 +334,7 @@ namespace Audit.UI.Pages
                     await UserInfoService.UpdatePermisos(item);
                 }
             }
-            UpdateUser();
+            await UpdateUser();
             await DialogService.OpenAsync("Éxito", ds =>
             builder =>
             {
@@ -550,7 +550,7 @@ namespace Audit.UI.Pages
                 {
                     await DialogService.Alert("Usuario creado con éxito.");
                     DialogService.Close();
-                    LoadConfigUsers();
+                    await LoadConfigUsers();
                 }
                 else
                 {
@@ -571,7 +571,7 @@ namespace Audit.UI.Pages
             if ((bool)confirmResult)
             {
                 await UserInfoService.DeleteUser(userId);
-                LoadConfigUsers();
+                await LoadConfigUsers();
             }
         }
 
@@ -639,7 +639,7 @@ namespace Audit.UI.Pages
 ");
                     }, new Radzen.DialogOptions() { CloseDialogOnOverlayClick = true });
                 }
-                catch (Exception ex)
+                catch (HttpRequestException ex) when (ex.StatusCode < System.Net.HttpStatusCode.InternalServerError)
                 {
                     await DialogService.OpenAsync("Email inválido", ds =>
                     builder =>
@@ -859,7 +859,7 @@ namespace Audit.UI.Pages
             }
             await DialogService.Alert("Usuario modificado con éxito.");
             DialogService.Close();
-            LoadConfigUsers();
+            await LoadConfigUsers();
         }
 
         private bool UserEquals(UserDTO updatedUser, UserDTO originalUser)

@@ -526,7 +526,9 @@ namespace Audit.UI.Pages.Audit_Analytics
             StateHasChanged();
             try
             {
-                Duplicados = await DocumentService.GetDuplicadosAsync(doc);
+                var duplicados = await DocumentService.GetDuplicadosAsync(doc);
+                if (ReferenceEquals(doc, CurrentDocument))
+                    Duplicados = duplicados;
 
                 StateHasChanged();
 
@@ -569,11 +571,18 @@ namespace Audit.UI.Pages.Audit_Analytics
         private async Task OnDownloadClick()
         {
             isDownloading = true;
-            var daldanexInter = await UserInfoService.esDaldanexInter();
-            var fileName = $"Tickets_{DateTime.Now:ddMMyyyyhhmmss}.xlsx";
-            var bytes = ExcelHelper.CreateGeneric<DocumentDTO>.Create(await GetDocumentsToDownload(), daldanexInter);
-            await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(bytes));
-            isDownloading = false;
+            try
+            {
+                var daldanexInter = await UserInfoService.esDaldanexInter();
+                var fileName = $"Tickets_{DateTime.Now:ddMMyyyyHHmmss}.xlsx";
+                var bytes = ExcelHelper.CreateGeneric<DocumentDTO>.Create(await GetDocumentsToDownload(), daldanexInter);
+                await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(bytes));
+            }
+            finally
+            {
+                isDownloading = false;
+                StateHasChanged();
+            }
         }
 
         public async Task RevisadoChanged(bool value, object data)

@@ -353,7 +353,7 @@ public partial class Index
             if (esDaldanexInter)
                 DocsPorProveedor = DocsPorProveedorAgrupado;
         }
-        else { DocsPorProveedor = new List<ChartDTO>(); }
+        else { DocsPorProveedor = new List<ChartDTO>(); DocsPorProveedorAgrupado = new List<ChartDTO>(); }
         if (DocsPorTipoProveedor != null && DocsPorTipoProveedor.Any() && DocsPorProveedorAgrupado != null && DocsPorProveedorAgrupado.Any())
         {
             if (esDaldanexInter)

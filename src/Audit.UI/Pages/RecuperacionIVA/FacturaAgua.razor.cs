@@ -126,11 +126,18 @@ namespace Audit.UI.Pages.RecuperacionIVA
         async Task OnDownloadClick()
         {
             isDownloading = true;
-            var str = $"Water_{DateTime.Now.ToString("ddMMyyyyhhmmss")}.xlsx";
-            var document = selectedItems != null && selectedItems.Any() ? selectedItems : Items;
-            var bytes = ExcelHelper.CreateGeneric<FacturaAguaDTO>.Create(document, false);
-            await js.InvokeAsync<object>("saveAsFile", str, Convert.ToBase64String(bytes));
-            isDownloading = false;
+            try
+            {
+                var str = $"Water_{DateTime.Now.ToString("ddMMyyyyHHmmss")}.xlsx";
+                var document = selectedItems != null && selectedItems.Any() ? selectedItems : Items;
+                var bytes = ExcelHelper.CreateGeneric<FacturaAguaDTO>.Create(document, false);
+                await js.InvokeAsync<object>("saveAsFile", str, Convert.ToBase64String(bytes));
+            }
+            finally
+            {
+                isDownloading = false;
+                StateHasChanged();
+            }
         }
         int GridPageSize;
         async Task OpenDocument(int idTicket)

@@ -183,26 +183,30 @@ namespace Audit.UI.Pages.TributosLocales
         private async Task OnDownloadClick()
         {
             isDownloading = true;
-
-            string fileName = $"Water_{DateTime.Now.ToString("ddMMyyyyhhmmss")}.xlsx";
-
-            byte[] file;
-
-            if(selectedItems != null && selectedItems.Any())
+            try
             {
-                IEnumerable<FacturaAguaDTO> Datos = selectedItems;
-                file = ExcelHelper.CreateGeneric<FacturaAguaDTO>.Create(Datos, false);
+                string fileName = $"Water_{DateTime.Now.ToString("ddMMyyyyHHmmss")}.xlsx";
 
+                byte[] file;
+
+                if(selectedItems != null && selectedItems.Any())
+                {
+                    IEnumerable<FacturaAguaDTO> Datos = selectedItems;
+                    file = ExcelHelper.CreateGeneric<FacturaAguaDTO>.Create(Datos, false);
+
+                }
+                else
+                {
+                    file = ExcelHelper.CreateGeneric<FacturaAguaDTO>.Create(Items, false);
+
+                }
+                    await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(file));
             }
-            else
+            finally
             {
-                file = ExcelHelper.CreateGeneric<FacturaAguaDTO>.Create(Items, false);
-
+                isDownloading = false;
+                StateHasChanged();
             }
-                await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(file));
-                
-
-            isDownloading = false;
         }
 
         async Task OpenDocument(int idTicket)

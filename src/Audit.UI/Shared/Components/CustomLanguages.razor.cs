@@ -6,7 +6,7 @@ using Microsoft.JSInterop;
 
 namespace Audit.UI.Shared.Components
 {
-    public class CustomLanguages : ComponentBase
+    public class CustomLanguages : ComponentBase, IAsyncDisposable
     {
         [Inject] private LocalStorageService LocalStorageService { get; set; }
         [Inject] IJSRuntime JS { get; set; }

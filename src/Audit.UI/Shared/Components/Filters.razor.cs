@@ -187,7 +187,7 @@ namespace Audit.UI.Shared.Components
             builder.AddAttribute(40, "style", "margin-left: 8px; width:10rem");
             builder.OpenComponent<RadzenLabel>(41);
             builder.AddAttribute(42, "Text", LanguageService.DESDE);
-            builder.AddAttribute(43, "Component", "RadzenDatePickerBindValue");
+            builder.AddAttribute(43, "Component", "RadzenDatePicker");
             builder.AddAttribute(44, "Style", "margin-right: 8px; vertical-align: middle;");
             builder.CloseComponent();
             builder.OpenComponent<RadzenDatePicker<DateTime>>(46);

@@ -98,21 +98,28 @@ namespace Audit.UI.Pages.Audit_Analytics
         private async Task OnDownloadClick(string reportType, Func<byte[]> dataSourceCreator)
         {
             isDownloading = true;
-            string dataSourceName = reportType switch
+            try
             {
-                "Proveedor" => "Tipo_Proveedor",
-                "Gasto" => "Tipo_Gasto",
-                "Geografico" => "Geografico",
-                "Empleado" => "Empleados",
-                "Fecha" => "Fechas",
-                "Incidencias" => "Incidencias",
-                _ => throw new ArgumentException("Invalid report type", nameof(reportType))
-            };
+                string dataSourceName = reportType switch
+                {
+                    "Proveedor" => "Tipo_Proveedor",
+                    "Gasto" => "Tipo_Gasto",
+                    "Geografico" => "Geografico",
+                    "Empleado" => "Empleados",
+                    "Fecha" => "Fechas",
+                    "Incidencias" => "Incidencias",
+                    _ => throw new ArgumentException("Invalid report type", nameof(reportType))
+                };
 
-            string fileName = $"Reporting_{dataSourceName}_{DateTime.Now:ddMMyyyyHHmmss}.xlsx";
-            byte[] result = dataSourceCreator();
-            await this.js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(result));
-            isDownloading = false;
+                string fileName = $"Reporting_{dataSourceName}_{DateTime.Now:ddMMyyyyHHmmss}.xlsx";
+                byte[] result = dataSourceCreator();
+                await this.js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(result));
+            }
+            finally
+            {
+                isDownloading = false;
+                StateHasChanged();
+            }
         }
 
         private async Task DownloadProveedorReport() => await OnDownloadClick("Proveedor", () => PivotHelper.Create(PivotDataSource));

@@ -168,17 +168,22 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         private async Task OnDownloadClick<T>(IEnumerable<T> rows)
         {
             isDownloading = true;
+            try
+            {
+                var daldanexInter = await UserInfoService.esDaldanexInter();
 
-            var daldanexInter = await UserInfoService.esDaldanexInter();
-
-            var fileName = $"Report_{DateTime.Now:ddMMyyyyhhmmss}.xlsx";
-            var bytes = ExcelHelper.CreateGeneric<T>.Create(rows, daldanexInter);
-            await js.InvokeAsync<object>(
-                "saveAsFile",
-                fileName,
-                Convert.ToBase64String(bytes));
-
-            isDownloading = false;
+                var fileName = $"Report_{DateTime.Now:ddMMyyyyHHmmss}.xlsx";
+                var bytes = ExcelHelper.CreateGeneric<T>.Create(rows, daldanexInter);
+                await js.InvokeAsync<object>(
+                    "saveAsFile",
+                    fileName,
+                    Convert.ToBase64String(bytes));
+            }
+            finally
+            {
+                isDownloading = false;
+                StateHasChanged();
+            }
         }
     }
 }

@@ -451,20 +451,28 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
         private async Task OnDownloadClick()
         {
             isDownloading = true;
-            string fileName = $"Tickets_{DateTime.Now:ddMMyyyyhhmmss}.xlsx";
-            var allItems = ExcelHelper.CreateGeneric<DocumentDTO>.Create(await GetDocumentsToDownload(), false);
+            try
+            {
+                string fileName = $"Tickets_{DateTime.Now:ddMMyyyyHHmmss}.xlsx";
+                var allItems = ExcelHelper.CreateGeneric<DocumentDTO>.Create(await GetDocumentsToDownload(), false);
 
-            await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(allItems));
-            isDownloading = false;
+                await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(allItems));
+            }
+            finally
+            {
+                isDownloading = false;
+                StateHasChanged();
+            }
         }
 
-        public async void RevisadoChanged(bool value, object data)
+        public async Task RevisadoChanged(bool value, object data)
         {
             DocumentDTO? doc = data as DocumentDTO;
             if (doc != null)
             {
                 doc.Revisado = value;
-                await client.PutAsync($"ExpenseCheck?idTicket={doc.id}&revisado={value.ToString()}", null);
+                if (!(await client.PutAsync($"ExpenseCheck?idTicket={doc.id}&revisado={value.ToString()}", null)).IsSuccessStatusCode)
+                    doc.Revisado = !value;
             }
         }
 

@@ -93,26 +93,34 @@ namespace Audit.UI.Pages.RecuperacionIVA.GastosViaje
 
         async Task OnDownloadClick() {
             isDownloading = true;
-            string fileName = $"nacional_{DateTime.Now:ddMMyyyyhhmmss}.xlsx";
-            byte[] excel;
+            try
+            {
+                string fileName = $"nacional_{DateTime.Now:ddMMyyyyHHmmss}.xlsx";
+                byte[] excel;
 
-            IEnumerable<RecupIvaDTO> rows = selectedItems != null && selectedItems.Any() ? selectedItems : Items;
+                IEnumerable<RecupIvaDTO> rows = selectedItems != null && selectedItems.Any() ? selectedItems : Items;
 
-            foreach(RecupIvaDTO row in rows) {
-                row.URL = await DocumentService.GetPdfFactura(row.IdFactura, true);
+                foreach(RecupIvaDTO row in rows) {
+                    row.URL = await DocumentService.GetPdfFactura(row.IdFactura, true);
+                }
+
+                excel = ExcelHelper.CreateGeneric<RecupIvaDTO>.Create(rows);
+
+                await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(excel));
             }
-
-            excel = ExcelHelper.CreateGeneric<RecupIvaDTO>.Create(rows);
-            
-            await js.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(excel));
-            isDownloading = false;
+            finally
+            {
+                isDownloading = false;
+                StateHasChanged();
+            }
         }
 
-        public async void RevisadoChanged(bool value, object data) {
+        public async Task RevisadoChanged(bool value, object data) {
             DocumentDTO document = data as DocumentDTO;
             if(document != null) {
                 document.Revisado = value;
-                await client.PutAsync($"ExpenseCheck?idTicket={document.id}&revisado={value.ToString()}", null);
+                if (!(await client.PutAsync($"ExpenseCheck?idTicket={document.id}&revisado={value.ToString()}", null)).IsSuccessStatusCode)
+                    document.Revisado = !value;
             }
         }
 
